@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace TalviRen
+{
+    public class CustomFrame : Frame
+    {
+        public CustomFrame() { }
+    }
+}

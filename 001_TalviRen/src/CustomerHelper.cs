@@ -1,0 +1,9 @@
+namespace TalviRen
+{
+    public class CustomerHelper
+    {
+        public CustomerHelper()
+        {
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using TalviRen.APIPost;
+using TalviRen.CustomModels;
+using TalviRen.Pages;
+using System;
+using System.Linq;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TalviRen.MenuPages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SearchOutlet : ContentPage
+    {
+
+        StoreInfoHelper storeInfoHelper = new StoreInfoHelper();
+        public SearchOutlet()
+        {
+            InitializeComponent();
+        }
+
+        protected override async void OnAppearing()
+        {
+            if (StaticFields.AllOutlets == null || StaticFields.AllOutlets.Count == 0)
+            {
+                StaticFields.AllOutlets = await storeInfoHelper.GetMultiStores(28);
+
+
+            }
+        }
+
+        private async void Button_Clicked(object sender, EventArgs e)
+        {
+            int storeId = Convert.ToInt32((sender as Button).CommandParameter);
+            var Store = await storeInfoHelper.GetStoreInfo(storeId);
+            Location location = new Location((double)Store.Lat, (double)Store.Long);
+
+            MapLaunchOptions options = new MapLaunchOptions { Name = Store.BusinessName };
+
+            await Map.OpenAsync(location, options);
+        }
+
+        private async void btnSelectOutlet_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                Loader.IsVisible = true;
+                cityList.IsVisible = false;
+                int storeId = Convert.ToInt32((sender as Button).CommandParameter);
+                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId);
+
+                if (StaticFields.CurrentStore == null)
+                {
+                    StaticFields.CurrentStore = new Store();
+                }
+                StaticFields.CurrentStore.ID = StaticFields.CurrentStoreInfo.ID;
+                StaticFields.StoreId = StaticFields.CurrentStoreInfo.ID;
+                if (!Preferences.ContainsKey("SelectedStoreId"))
+                {
+                    Preferences.Set("SelectedStoreId", StaticFields.StoreId);
+                    Application.Current.MainPage = new CheckIfAllok();
+                }
+                else
+                {
+                    Preferences.Set("SelectedStoreId", StaticFields.StoreId);
+                    MessagingCenter.Send(this, "OutletChanged", 1);
+                    await Navigation.PopModalAsync();
+                }
+                Loader.IsVisible = false;
+                cityList.IsVisible = true;
+            }
+            catch
+            {
+
+            }
+
+        }
+
+        private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            cityList.ItemsSource = null;
+            if (string.IsNullOrEmpty(e.NewTextValue))
+            {
+                return;
+            }
+
+            string search = e.NewTextValue.ToLower();
+            var filtercity = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) && !string.IsNullOrEmpty(x.State) && !string.IsNullOrEmpty(x.Place));
+            filtercity = filtercity.Where(p => p.Place.ToLower().Contains(search) || p.City.ToLower().Contains(search) || p.State.ToLower().Contains(search) || p.BusinessName.ToLower().Contains(search));
+            cityList.ItemsSource = filtercity;
+        }
+    }
+}
