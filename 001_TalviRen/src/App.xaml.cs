@@ -50,6 +50,7 @@ namespace TalviRen
                 Task.Run(async () =>
                 {
                     await updateRazorKeys();
+                    StaticFields.CurrentServerVerion = await new AppVersionHelper().GetServerVersion();
                 });
                 #region Unity IOC
 

@@ -18,3 +18,10 @@ public interface IAppleSignInService
 
     Task<AppleAccount> SignInAsync();
 }
+
+public class AppleAccount
+{
+    public string UserId { get; set; }
+    public string Email { get; set; }
+    public string Name { get; set; }
+}

@@ -9,7 +9,6 @@ namespace TalviRen.Droid {
     ///  Ta klasa zosta³a wygenerowana automatycznie przez narzêdzie Xamarin.Android.
     ///  Modyfikacje tego pliku nie bêd¹ miaæ prze³o¿enia, a ka¿de zmodyfikowane pliki zostan¹ nadpisane.
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource {
         
         public partial class Style {

@@ -1,6 +1,5 @@
 using TalviRen.CustomModels;
 using TalviRen.Helper;
-using TalviRen.MemberPages;
 using System;
 using System.Threading.Tasks;
 using System.Timers;

@@ -48,6 +48,7 @@ namespace TalviRen.Helper
 
 
             await GetMenuCat(updateOnlyMenu);
+            StaticFields.AppOpenedJustNow = false;
         }
 
         private async Task GetMenuCat(bool updateOnlyMenu = false)

@@ -1,6 +1,5 @@
 using TalviRen.Helper;
 using OD.Data;
-using Rg.Plugins.Popup.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,28 +1,27 @@
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TalviRen.Resources;
 using CommonServiceLocator;
-using TalviRen.Helpers;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Services;
 using TalviRen.Services;
-using Plugin.Permissions.Abstractions;
+using TalviRen.ViewModels;
+using TalviRen.Helper;
 
 namespace TalviRen.MenuPages
 {
     //Draw sidebad menu from list inside XAML
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MenuPage : ContentPage
     {
+        MenuPageViewModel ViewModel { get; set; }
+
 		public MenuPage()
 		{
 			InitializeComponent();
             Title = AppResources.NavigationMenu;
-                var containerRegistry = ServiceLocator.Current.GetInstance<IContainerRegistry>() as UnityContainerRegistry;
-                ViewModel = containerRegistry.GetContainer().Resolve<MenuPageViewModel>();
-            ViewModel.ExternalMenuItems = ExternalMenuItems;
+                ViewModel = ServiceLocator.Current.GetInstance<MenuPageViewModel>();
+            ViewModel.MenuCategories = MenuCatHelper.MenuCategories;
             BindingContext = ViewModel;
         }
 
@@ -76,6 +75,22 @@ namespace TalviRen.MenuPages
             menuBrowseViewCell.Tapped += menuBrowseViewCell_Tapped;
 
             return menuBrowseViewCell;
+        }
+
+        void loadCategories()
+        {
+            listCategories.ItemTemplate = new DataTemplate(CreateMenuBrowseCell);
+            ViewModel.MenuCategories = MenuCatHelper.MenuCategories;
+        }
+
+        void menuBrowseViewCell_Tapped(object sender, System.EventArgs e)
+        {
+            ViewCell_Tapped((sender as ViewCell).View, e);
+        }
+
+        void MenuPage_OnItemAdded(System.EventArgs e)
+        {
+            LLCartOverview.IsVisible = true;
         }
         }
 }

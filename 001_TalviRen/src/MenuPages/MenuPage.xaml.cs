@@ -7,11 +7,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
 
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 
-using TalviRen.AppSetup;
 
 namespace TalviRen.MenuPages
 {
@@ -21,11 +18,6 @@ namespace TalviRen.MenuPages
     public partial class MenuPage : ContentPage
     {
         public static event ItemAddedHandler OnItemAdded;
-        
-        public MenuPage()
-        {
-            InitializeComponent();
-        }
 
         protected override void OnAppearing()
         {
@@ -34,7 +26,7 @@ namespace TalviRen.MenuPages
             if (OnItemAdded == null)
                 OnItemAdded += MenuPage_OnItemAdded;
 
-            if (MyCart.cartCount > 0)
+            if ((CustomModels.StaticFields.CurrentOrder?.OrderItems.Count ?? 0) > 0)
                 LLCartOverview.IsVisible = true;
 
             if(MyCart.HomeCount > 0)
@@ -58,8 +50,8 @@ namespace TalviRen.MenuPages
                 Preferences.Clear();
                 Preferences.Set("Email", "");
                 Preferences.Set("password", "");
-                MyCart.customerid = "0";
-                Application.Current.MainPage = new NavigationPage(new Signin());
+                CustomModels.StaticFields.CurrentCustomer = null;
+                Application.Current.MainPage = new NavigationPage(new UserPages.LoginPageForStart(false));
                 return true;
             }
             else {
@@ -86,30 +78,30 @@ namespace TalviRen.MenuPages
         {
             StackLayout sl = (StackLayout)sender;
             var catId = sl.Children[0] as Label;
-            NotificationCategory cat = MyCart.cats.Where(c => c.MenuCategoryID == Convert.ToInt32(catId.Text)).FirstOrDefault();
+            var cat = Helper.MenuCatHelper.MenuCategories.Where(c => c.ID == Convert.ToInt32(catId.Text)).FirstOrDefault();
 
-            var catText = sl.Children[2] as Label;
+            var catText = sl.Children[1] as Label;
             lblSubCat.Text = catText.Text;
 
-            CV_itemsList1.ItemsSource = cat.Items.Take(4).ToList();
+            CV_itemsList1.ItemsSource = cat.MenuItems.Take(4).ToList();
 
-            if ((cat.Items.Count - (0 + 4)) >= 4)
-                CV_itemsList2.ItemsSource = cat.Items.Skip(0 + 4).Take(4).ToList();
+            if ((cat.MenuItems.Count - (0 + 4)) >= 4)
+                CV_itemsList2.ItemsSource = cat.MenuItems.Skip(0 + 4).Take(4).ToList();
             else
-                if(cat.Items.Count >= 5)
-                    CV_itemsList2.ItemsSource = cat.Items.Skip(0 + 4).Take(cat.Items.Count - 4).ToList();
+                if(cat.MenuItems.Count >= 5)
+                    CV_itemsList2.ItemsSource = cat.MenuItems.Skip(0 + 4).Take(cat.MenuItems.Count - 4).ToList();
 
-            if ((cat.Items.Count - (0 + 4 + 4)) >= 4)
-                CV_itemsList3.ItemsSource = cat.Items.Skip(0 + 4 + 4).Take(4).ToList();
+            if ((cat.MenuItems.Count - (0 + 4 + 4)) >= 4)
+                CV_itemsList3.ItemsSource = cat.MenuItems.Skip(0 + 4 + 4).Take(4).ToList();
             else
-                if(cat.Items.Count >= 9)
-                    CV_itemsList3.ItemsSource = cat.Items.Skip(0 + 4 + 4).Take(cat.Items.Count - 8).ToList();
+                if(cat.MenuItems.Count >= 9)
+                    CV_itemsList3.ItemsSource = cat.MenuItems.Skip(0 + 4 + 4).Take(cat.MenuItems.Count - 8).ToList();
 
-            if ((cat.Items.Count - (0 + 4 + 4 + 4)) >= 4)
-                CV_itemsList4.ItemsSource = cat.Items.Skip(0 + 4 + 4 + 4).Take(4).ToList();
+            if ((cat.MenuItems.Count - (0 + 4 + 4 + 4)) >= 4)
+                CV_itemsList4.ItemsSource = cat.MenuItems.Skip(0 + 4 + 4 + 4).Take(4).ToList();
             else
-                if(cat.Items.Count >= 13)
-                    CV_itemsList4.ItemsSource = cat.Items.Skip(0 + 4 + 4 + 4).Take(cat.Items.Count - 12).ToList();
+                if(cat.MenuItems.Count >= 13)
+                    CV_itemsList4.ItemsSource = cat.MenuItems.Skip(0 + 4 + 4 + 4).Take(cat.MenuItems.Count - 12).ToList();
 
             lblSubCat.TextColor = Color.FromHex("#464949");
 
@@ -533,7 +525,7 @@ namespace TalviRen.MenuPages
         {
             if (btnGotoTableOrdering.Text == "VIEW CART")
             {
-                Shell.Current.GoToAsync(nameof(CartPage));
+                Navigation.PushAsync(new BasketPage());
             }
             else
             {
@@ -549,7 +541,7 @@ namespace TalviRen.MenuPages
         async void checkout()
         {
             string tabTitle = "Checkout";
-            string url = $"https://ordering.example/client/Web/confirm.aspx?restaurantid={CommonClass.RestaurantID}&customerid={MyCart.customerid}&tabletitle={tabTitle}";
+            string url = $"https://ordering.example/client/Web/confirm.aspx?restaurantid={CustomModels.StaticFields.StoreId}&customerid={CustomModels.StaticFields.CurrentCustomer?.ID}&tabletitle={tabTitle}";
             await Launcher.OpenAsync(new Uri(url));
         }
 

@@ -1,10 +1,6 @@
 using TalviRen.APIPost;
-using TalviRen.Auth;
-using TalviRen.Cities;
 using TalviRen.CustomModels;
 using TalviRen.Helper;
-using TalviRen.Popups;
-using TalviRen.Unity;
 using Rg.Plugins.Popup.Services;
 using Newtonsoft.Json;
 using OneSignalSDK.Xamarin;
@@ -13,8 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.InputKit.Shared;
-using Plugin.InputKit.Shared.Controls;
 using Xamarin.Forms.Maps;
 using Xamarin.Essentials;
 

@@ -1,4 +1,3 @@
-using TalviRen.APIGet;
 using TalviRen.APIPost;
 using TalviRen.CustomModels;
 using TalviRen.Helper;

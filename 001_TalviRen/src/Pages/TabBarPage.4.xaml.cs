@@ -1,10 +1,7 @@
-using TalviRen.Interfaces;
-using TalviRen.LocalDB.Services;
 using TalviRen.ViewModels;
 using TalviRen.Views;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,11 +11,6 @@ namespace TalviRen.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TabBarPage : ContentPage
     {
-        public TabBarPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateVoucherTemplate()
         {
             return new DataTemplate(CreateVoucherItemView);

@@ -6,6 +6,8 @@ namespace TalviRen.Pages
 	{
 		private sealed partial class TopCategoryTemplate
 		{
+			internal TabBarPage root;
+
 			internal object LoadDataTemplate()
 			{
 				var gridCategories = new Grid

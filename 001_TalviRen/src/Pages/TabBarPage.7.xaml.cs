@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Services;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 
 namespace TalviRen.Pages

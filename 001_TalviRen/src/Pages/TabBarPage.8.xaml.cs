@@ -1,26 +1,9 @@
-using System;
-using TalviRen.Common;
-using TalviRen.Models.CalvoLin;
-using TalviRen.Utilities;
-using TalviRen.ViewModels;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace TalviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TabBarPage : ContentPage
     {
-        private TabBarViewModel viewModel;
-
-        public TabBarPage()
-        {
-            InitializeComponent();
-            BindingContext = new TabBarViewModel();
-            viewModel = BindingContext as TabBarViewModel;
-        }
-
         private DataTemplate CreateMenuBrowseTemplate()
         {
             return new DataTemplate(() =>
@@ -70,33 +53,6 @@ namespace TalviRen.Pages
                 menuBrowseViewCell.Tapped += menuBrowseViewCell_Tapped;
                 return menuBrowseViewCell;
             });
-        }
-
-        private void menuBrowseViewCell_Tapped(object sender, EventArgs e)
-        {
-            if ((sender as ViewCell).BindingContext is MenuItemModel menuItem)
-            {
-                if (menuItem != null)
-                {
-                    var memuSubmodule = Configurations.AppModel.SelectedConfiguration.Submodule.Find(x => x.Module.ID == menuItem.SubModule.Module.ID);
-                    if (memuSubmodule != null)
-                    {
-                        menuItem.SubModule = memuSubmodule;
-                        viewModel.SelectSubMenu(menuItem);
-                    }
-                    else
-                    {
-                        if (CrossPlatformUtilities.IsOnline)
-                        {
-                            viewModel.MenuSelectedCommand.Execute(menuItem);
-                        }
-                        else
-                        {
-                            viewModel.ShowInternetWarning();
-                        }
-                    }
-                }
-            }
         }
     }
 }

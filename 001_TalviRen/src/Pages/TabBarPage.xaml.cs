@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using System.Collections.Generic;
-using TalviRen.Models;
 using TalviRen.Helper;
 using TalviRen.Pages;
 using TalviRen.APIPost;
@@ -9,12 +8,10 @@ using System.Linq;
 using OD.Data;
 using TalviRen.CustomModels;
 using TalviRen.ViewModels;
-using TalviRen.ViewModels.Base;
 using Newtonsoft.Json;
 using TalviRen.MenuPages;
 using TalviRen.UserPages;
 using System.Threading.Tasks;
-using TalviRen.Api;
 using Xamarin.Essentials;
 using MenuItem = OD.Data.MenuItem;
 
@@ -36,6 +33,7 @@ namespace TalviRen.Pages
         public TabBarPage()
         {
             InitializeComponent();
+            JoinTemplates();
 
 
             try
@@ -223,6 +221,7 @@ namespace TalviRen.Pages
         private void HideTopCategory(App app)
         {
             HideTopCategory();
+            StaticFields.topCategoryShowing = false;
         }
 
      
@@ -334,6 +333,7 @@ namespace TalviRen.Pages
 
                     if (eligibleDeliveryFee != null)
                     {
+                        StaticFields.CurrentDeliveryFee = eligibleDeliveryFee;
                         if (eligibleDeliveryFee.FreeOrderAmount != null && eligibleDeliveryFee.FreeOrderAmount > 0)
                         {
                             StaticFields.CurrentStoreInfo.FreeDeliveryAmount = Convert.ToInt32(eligibleDeliveryFee.FreeOrderAmount);

@@ -6,7 +6,21 @@ namespace TalviRen.Pages {
 
     public partial class TabBarPage : ContentPage {
 
+        /// <summary>
+        /// Gives the page's lists their row templates, which the pieces of this page build in code.
+        /// </summary>
+        void JoinTemplates() {
+            listMenu.ItemTemplate = new DataTemplate(() => new kk { root = this }.LoadDataTemplate());
+            TopVerticalOffers.ItemTemplate = CreateVoucherTemplate();
+            listTrending.ItemTemplate = CreateTrendingItemTemplate();
+            listTopCategories.ItemTemplate = new DataTemplate(() => new TopCategoryTemplate { root = this }.LoadDataTemplate());
+            listNewOutlets.ItemTemplate = new DataTemplate(() => new OutletTemplate { root = this }.LoadDataTemplate());
+            listUpcoming.ItemTemplate = CreateUpcomingItemTemplate();
+            listMenuBrowse.ItemTemplate = CreateMenuBrowseTemplate();
+        }
+
         private sealed partial class kk {
+            internal TabBarPage root;
 
             internal object LoadDataTemplate() {
                 var viewCell = new ViewCell();

@@ -8,7 +8,6 @@ using TalviRen.Helper;
 using TalviRen.CustomModels;
 using TalviRen.PushNotification;
 using TalviRen.Pages;
-using TalviRen.Effects;
 using Xamarin.Essentials;
 using TalviRen.TrialPages;
 using Rg.Plugins.Popup.Pages;

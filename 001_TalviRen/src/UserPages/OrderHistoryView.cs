@@ -3,8 +3,6 @@ using TalviRen.Services;
 using TalviRen.ViewModels;
 using Newtonsoft.Json;
 using OD.Data;
-using OD.DataBase.SqliteManagers;
-using OD.Models;
 using System.Collections.Generic;
 using Xamarin.Forms;
 namespace TalviRen.UserPages

@@ -1,4 +1,3 @@
-using TalviRen.CommonModels;
 using TalviRen.CustomModels;
 using TalviRen.Helper;
 using TalviRen.MenuPages;

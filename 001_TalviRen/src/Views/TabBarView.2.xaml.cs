@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
-using TalviRen.MenuClasses;
 using TalviRen.Helper;
 using TalviRen.MenuPages;
 using TalviRen.UserPages;
@@ -259,6 +258,16 @@ namespace TalviRen.Views
                 ItemSelectedHandle(Item);
             }
         }
+        void ListMenu_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            ItemSelectedHandle(OrderHelper.FindMenuItem((e.Item as MenuModel).Id));
+        }
+
+        void ListMenuCats_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            listMenu.ScrollTo(StaticFields.menuModel.First(x => x.Id == 0 && x.MenuCategoryID == (e.SelectedItem as MenuCategory).ID), ScrollToPosition.Start, false);
+        }
+
         async void ItemSelectedHandle(MenuItem item)
         {
             _tapCount++;

@@ -7,6 +7,9 @@ namespace TalviRen.Views {
 	
 	public partial class TabBarView : ContentView {
 		private sealed partial class cm {
+			internal TabBarView root;
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate() {
 				var viewCell = new ViewCell();
 				var cellLayout = new StackLayout();

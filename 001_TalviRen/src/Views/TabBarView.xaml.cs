@@ -7,7 +7,6 @@ using TalviRen.MenuPages;
 using TalviRen.UserPages;
 using TalviRen.ViewModels;
 using OD.Data;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

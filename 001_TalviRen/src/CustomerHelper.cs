@@ -1,9 +1,0 @@
-namespace TalviRen
-{
-    public class CustomerHelper
-    {
-        public CustomerHelper()
-        {
-        }
-    }
-}

@@ -1,0 +1,24 @@
+// Stand-in for the OneSignalSDK.Xamarin push service (not rebuilt here): it keeps what the app tells it.
+using System.Threading.Tasks;
+
+namespace OneSignalSDK.Xamarin
+{
+    public class OneSignal
+    {
+        public static OneSignal Default { get; } = new OneSignal();
+
+        public string AppId { get; private set; }
+        public bool PushPrompted { get; private set; }
+        public string ExternalUserId { get; private set; }
+
+        public void Initialize(string appId) => AppId = appId;
+
+        public Task<bool> PromptForPushNotificationsWithUserResponse()
+        {
+            PushPrompted = true;
+            return Task.FromResult(true);
+        }
+
+        public void SetExternalUserId(string externalId) => ExternalUserId = externalId;
+    }
+}
