@@ -1,7 +1,7 @@
 // Stand-in for the phone's screen, keyboard and the user's finger: shows the top of the app as text and acts on it.
 // Commands, one a line:
 //   tap NAME|TEXT    tap the visible element with that x:Name or text (exact match first, then case-insensitive
-//                    part); a button of an open alert; "tap background" taps around a popup
+//                    part; TEXT#2 is the second match); a button of an open alert; "tap background" taps around a popup
 //   type NAME TEXT   type TEXT (may be empty) into the Entry/Editor/SearchBar with that x:Name or placeholder
 //   enter NAME       the keyboard's Go key in that Entry/Editor/SearchBar
 //   row LIST N       tap row N (from 0) of the ListView/CollectionView/CarouselView/BindableLayout named LIST
@@ -12,7 +12,7 @@
 // While a prompt is open, "type ANY TEXT" fills it; "back" dismisses an open alert.
 // After each command the app settles (main thread idle, no HTTP request in flight, no timer due), then the screen
 // is printed: "== title ==" ("== popup title ==" for a popup), then every visible element in layout order: label
-// text, [button], [image button], {name: text} or {name: (placeholder)} for inputs, "web view: url", "(busy)",
+// text, [button], [image button], "image: url" for a picture from the web, {name: text} or {name: (placeholder)} for inputs, "web view: url", "(busy)",
 // "list NAME:" followed by " N. texts | of | the row"; "* " marks what can be tapped. Then open alerts
 // ("ALERT title: message [accept] [cancel]"), native messages ("TOAST text") and what other apps were asked to
 // open ("OPENED tel:123"). A page that shows up and goes away during a command is printed too.
@@ -282,6 +282,7 @@ namespace StandIn
                     break;
                 case Image img:
                     text = FileOf(img.Source);
+                    if (show && img.Source is UriImageSource) parts.Add(mark + "image: " + text);
                     break;
                 case InputView iv when iv is Entry || iv is Editor || iv is SearchBar:
                     t.Input = true;
@@ -358,13 +359,14 @@ namespace StandIn
 
         static List<object> Items(IEnumerable source) => source == null ? new List<object>() : source.Cast<object>().ToList();
 
-        // The row shown for item: a ListView's cell, or an ItemTemplate's content with the item as BindingContext;
+        // The row shown for item: a ListView's own cell, or an ItemTemplate's content with the item as BindingContext,
         // made once per item and kept, so taps and state hit the same view.
-        Element RowOf(ItemsView<Cell> lv, object item) => Row(lv, item, () =>
+        Element RowOf(ItemsView<Cell> lv, object item)
         {
-            var index = Items(lv.ItemsSource).IndexOf(item);
-            return lv.TemplatedItems[index];
-        });
+            var cell = lv.TemplatedItems[Items(lv.ItemsSource).IndexOf(item)];
+            rowOf.AddOrUpdate(cell, new[] { lv, item });
+            return cell;
+        }
 
         Element RowOf(ItemsView iv, object item) => Row(iv, item, () =>
         {
@@ -408,13 +410,16 @@ namespace StandIn
         {
             if (arg.Length > 2 && arg.StartsWith("[") && arg.EndsWith("]")) arg = arg.Substring(1, arg.Length - 2);
             if (arg.StartsWith("* ")) arg = arg.Substring(2);
+            int nth = 0, hash = arg.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(arg.Substring(hash + 1), out nth)) arg = arg.Substring(0, hash);
+            nth = Math.Max(nth - 1, 0);
             if (arg.Length == 0) return null;
-            var hit = targets.FirstOrDefault(t => t.Name == arg || t.Text == arg);
+            var hit = targets.Where(t => t.Name == arg || t.Text == arg).Skip(nth).FirstOrDefault();
             if (hit != null) return hit;
             foreach (var t in targets)
                 if (NameScope.GetNameScope(t.E)?.FindByName(arg) is Element named && targets.FirstOrDefault(x => x.E == named) is Target x2) return x2;
-            return targets.FirstOrDefault(t => (t.Name?.Contains(arg, StringComparison.OrdinalIgnoreCase) ?? false)
-                || (t.Text?.Contains(arg, StringComparison.OrdinalIgnoreCase) ?? false));
+            return targets.Where(t => (t.Name?.Contains(arg, StringComparison.OrdinalIgnoreCase) ?? false)
+                || (t.Text?.Contains(arg, StringComparison.OrdinalIgnoreCase) ?? false)).Skip(nth).FirstOrDefault();
         }
 
         void Tap(string arg, StringBuilder sb)

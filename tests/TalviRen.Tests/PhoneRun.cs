@@ -95,12 +95,16 @@ namespace TalviRen.Tests
         }
 
         /// <summary>
-        /// What the screen printed after a command, up to the next command.
+        /// What the screen printed after the nth run of a command, up to the next command.
         /// </summary>
-        public static string After(string transcript, string command)
+        public static string After(string transcript, string command, int nth = 1)
         {
-            int start = transcript.LastIndexOf("> " + command + "\n");
-            Assert.True(start >= 0, "command not run: " + command + "\n" + transcript);
+            int start = -1;
+            for (int i = 0; i < nth; i++)
+            {
+                start = transcript.IndexOf("> " + command + "\n", start + 1);
+                Assert.True(start >= 0, "command not run: " + command + "\n" + transcript);
+            }
             int end = transcript.IndexOf("\n> ", start + 2);
             return end < 0 ? transcript.Substring(start) : transcript.Substring(start, end - start);
         }

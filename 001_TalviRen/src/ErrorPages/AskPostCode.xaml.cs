@@ -34,6 +34,8 @@ namespace TalviRen.ErrorPages
         public AskPostCode(CustomerAddress customerAddress = null)
         {
             InitializeComponent();
+            // Wired once the page is built: the map changes while it is built, before the views its handler uses exist.
+            mapMain.PropertyChanged += MapMain_PropertyChanged;
             if (customerAddress != null)
             {
                 if (customerAddress.Id > 0)
