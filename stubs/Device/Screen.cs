@@ -13,7 +13,7 @@
 // After each command the app settles (main thread idle, no HTTP request in flight, no timer due), then the screen
 // is printed: "== title ==" ("== popup title ==" for a popup), then every visible element in layout order: label
 // text, [button], [image button], "image: url" for a picture from the web, {name: text} or {name: (placeholder)} for inputs, "web view: url", "(busy)",
-// "list NAME:" followed by " N. texts | of | the row"; "* " marks what can be tapped. Then open alerts
+// "list NAME:" (with "(scrolled to N)" once the app scrolled a ListView) followed by " N. texts | of | the row"; "* " marks what can be tapped. Then open alerts
 // ("ALERT title: message [accept] [cancel]"), native messages ("TOAST text") and what other apps were asked to
 // open ("OPENED tel:123"). A page that shows up and goes away during a command is printed too.
 using System;
@@ -41,6 +41,7 @@ namespace StandIn
         readonly ConditionalWeakTable<Element, Dictionary<object, Element>> rows = new ConditionalWeakTable<Element, Dictionary<object, Element>>();
         readonly ConditionalWeakTable<Element, object[]> rowOf = new ConditionalWeakTable<Element, object[]>();
         readonly ConditionalWeakTable<ScrollView, object> hooked = new ConditionalWeakTable<ScrollView, object>();
+        readonly ConditionalWeakTable<ListView, object> scrolled = new ConditionalWeakTable<ListView, object>();
         readonly Dictionary<PromptArguments, string> promptText = new Dictionary<PromptArguments, string>();
         Page top;
         string printed; // the screen last printed during the current command
@@ -310,9 +311,16 @@ namespace StandIn
             t.Text = text;
             if (e is ListView lv)
             {
+                if (!scrolled.TryGetValue(lv, out _))
+                {
+                    scrolled.Add(lv, null);
+                    lv.ScrollToRequested += (s, a) => { scrolled.Remove(lv); scrolled.Add(lv, ((ITemplatedItemsListScrollToRequestedEventArgs)a).Item); };
+                    lv.IsPlatformEnabled = true;
+                }
                 Walk(lv.HeaderElement, show, tap, parts, found);
                 var items = Items(lv.ItemsSource);
-                List(name, items.Select(i => RowOf(lv, i)), show, parts, found);
+                scrolled.TryGetValue(lv, out var at);
+                List(name + (at == null || !items.Contains(at) ? "" : " (scrolled to " + items.IndexOf(at) + ")"), items.Select(i => RowOf(lv, i)), show, parts, found);
                 Walk(lv.FooterElement, show, tap, parts, found);
             }
             else if (e is ItemsView itv)
