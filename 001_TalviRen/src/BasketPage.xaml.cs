@@ -52,7 +52,10 @@ namespace TalviRen
 
         IList<OrderItem> Lines => StaticFields.CurrentOrder?.OrderItems ?? new System.Collections.ObjectModel.ObservableCollection<OrderItem>();
 
-        CustomerAddress CarAddress => StaticFields.CustomerAddresses.FirstOrDefault(x => x.AddressType == "Car");
+        /// <summary>
+        /// The car just saved (selected before it reaches the saved addresses), else the saved one.
+        /// </summary>
+        CustomerAddress CarAddress => StaticFields.CustomerAddressSelected?.AddressType == "Car" ? StaticFields.CustomerAddressSelected : StaticFields.CustomerAddresses.FirstOrDefault(x => x.AddressType == "Car");
 
         void Refresh()
         {

@@ -110,6 +110,24 @@ namespace TalviRen.Tests
         }
 
         /// <summary>
+        /// The id of the stub API's customer with this phone number (signed up if new).
+        /// </summary>
+        public static int Customer(string phone)
+        {
+            return int.Parse(Regex.Match(Api(HttpMethod.Get, "https://api.ixriza.example/api/ACustomer/ByPhone?phone=" + phone), "\"ID\":(\\d+)").Groups[1].Value);
+        }
+
+        /// <summary>
+        /// A cash order of one Paneer Tikka at the Phase 7 outlet, placed on the stub API for a customer.
+        /// </summary>
+        public static string PlaceOrder(int customerId)
+        {
+            return Api(HttpMethod.Post, "https://api.orderhub.example/api/AOrder", "{\"CustomerID\":" + customerId + ",\"BusinessDetailID\":101,\"PaymentType\":\"Cash On Delivery\","
+                + "\"Status\":\"Sent To Printer\",\"DeliveryType\":\"c\",\"OrderTotal\":249,\"SubTotal\":271.45,\"OrderItems\":[{\"ID\":1,\"MenuItemId\":1001,"
+                + "\"Name\":\"Paneer Tikka\",\"Price\":249,\"Qta\":1,\"Total\":249,\"OrderText\":\"Paneer Tikka\",\"ItemType\":\"MenuItem\",\"OrderModels\":[]}]}");
+        }
+
+        /// <summary>
         /// A call to the stub API's outlet or publisher side.
         /// </summary>
         public static string Api(HttpMethod method, string url, string json = null)
