@@ -435,7 +435,7 @@ namespace StandIn
             if (Answer(arg, sb)) return;
             var page = Phone.Top();
             if (arg == "background" && page is PopupPage popup) { popup.SendBackgroundClick(); return; }
-            var hit = Find(Visible().Where(x => !x.Input).ToList(), arg);
+            var hit = Find(Visible(), arg);
             if (hit == null) { sb.AppendLine("not found: " + arg); return; }
             switch (hit.E)
             {
@@ -455,12 +455,13 @@ namespace StandIn
             for (var x = e; x != null && !(x is Page); x = x.Parent) yield return x;
         }
 
-        // A finger on e: the nearest tap gesture up the tree, else the list row it is in.
+        // A finger on e: the nearest tap gesture up the tree, else the list row it is in. A disabled input passes the
+        // touch on to what holds it.
         bool Press(Element e)
         {
             foreach (var x in Ancestors(e))
             {
-                if (x is VisualElement ve && !ve.IsEnabled) return false;
+                if (x is VisualElement ve && !ve.IsEnabled && !(x == e && x is InputView)) return false;
                 if (x is View v && !v.InputTransparent && FireTap(v, false)) return true;
                 if (x is Cell cell && cell.Parent is ListView lv) { lv.NotifyRowTapped(Items(lv.ItemsSource).IndexOf(cell.BindingContext), cell); return true; }
                 if (rowOf.TryGetValue(x, out var r) && r[0] is ItemsView iv) { Select(iv, r[1]); return true; }

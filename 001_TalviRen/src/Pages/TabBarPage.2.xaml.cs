@@ -72,13 +72,18 @@ namespace TalviRen.Pages
                     }
                     return true; // True = Repeat again, False = Stop the timer
                 });
-                foreach (var i in StaticFields.menuModel.Where(x => x.IsRecommended == true && x.IsAItem).OrderBy(x => x.Id))
-                {
-                    stackBestSeller.Children.Add(new BestSellerView(i));
-                }
+                AddBestSellers();
             }
             catch
             {
+            }
+        }
+        void AddBestSellers()
+        {
+            stackBestSeller.Children.Clear();
+            foreach (var i in StaticFields.menuModel.Where(x => x.IsRecommended == true && x.IsAItem).OrderBy(x => x.Id))
+            {
+                stackBestSeller.Children.Add(new BestSellerView(i));
             }
         }
         private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)

@@ -67,6 +67,7 @@ namespace TalviRen.Pages
             if (TalviRen.CustomModels.StaticFields.CurrentStore != null)
             {
                 UpdateStoreInfo();
+                AddBestSellers();
             }
         }
 
