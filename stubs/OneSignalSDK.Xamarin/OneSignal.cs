@@ -1,4 +1,6 @@
-// Stand-in for the OneSignalSDK.Xamarin push service (not rebuilt here): it keeps what the app tells it.
+// Stand-in for the OneSignalSDK.Xamarin push service (not rebuilt here): it keeps what the app tells it and says so
+// on standard error, as the phone's log would.
+using System;
 using System.Threading.Tasks;
 
 namespace OneSignalSDK.Xamarin
@@ -11,7 +13,11 @@ namespace OneSignalSDK.Xamarin
         public bool PushPrompted { get; private set; }
         public string ExternalUserId { get; private set; }
 
-        public void Initialize(string appId) => AppId = appId;
+        public void Initialize(string appId)
+        {
+            AppId = appId;
+            Console.Error.WriteLine("push: initialised for app " + appId);
+        }
 
         public Task<bool> PromptForPushNotificationsWithUserResponse()
         {
@@ -19,6 +25,10 @@ namespace OneSignalSDK.Xamarin
             return Task.FromResult(true);
         }
 
-        public void SetExternalUserId(string externalId) => ExternalUserId = externalId;
+        public void SetExternalUserId(string externalId)
+        {
+            ExternalUserId = externalId;
+            Console.Error.WriteLine("push: this device is customer " + externalId);
+        }
     }
 }

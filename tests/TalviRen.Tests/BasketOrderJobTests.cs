@@ -1,6 +1,5 @@
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using Xunit;
 using static TalviRen.Tests.PhoneRun;
 
@@ -83,8 +82,7 @@ namespace TalviRen.Tests
         public void J21_the_active_order_bubble_opens_the_order_and_its_completion_returns_home()
         {
             var order = PlaceOrder(Customer("9000000321"));
-            var run = new PhoneRun().LogIn("9000000321").Send("tap Active Orders");
-            Thread.Sleep(3000);
+            var run = new PhoneRun().LogIn("9000000321").Send("tap Active Orders", "show").WaitFor("> show");
             Api(HttpMethod.Post, "https://api.orderhub.example/api/AOrder/" + order + "/PrinterStatus?status=Completed");
             var text = run.Send("wait 31").Quit();
             Assert.Contains("* Active Orders", After(text, "wait 1"));

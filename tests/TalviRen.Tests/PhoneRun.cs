@@ -57,6 +57,25 @@ namespace TalviRen.Tests
         }
 
         /// <summary>
+        /// Waits until the app has printed a text.
+        /// </summary>
+        public PhoneRun WaitFor(string text)
+        {
+            for (int i = 0; i < 600; i++)
+            {
+                lock (output)
+                {
+                    if (output.ToString().Contains(text))
+                    {
+                        return this;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("the app did not print " + text);
+        }
+
+        /// <summary>
         /// Logs in with a phone number and the code the stub API texted to it.
         /// </summary>
         public PhoneRun LogIn(string phone)
@@ -92,6 +111,15 @@ namespace TalviRen.Tests
             Assert.True(process.WaitForExit(120000), "the app did not end");
             process.WaitForExit();
             lock (output) return output.ToString();
+        }
+
+        /// <summary>
+        /// What the app printed at its start, before the first command.
+        /// </summary>
+        public static string Start(string transcript)
+        {
+            int end = transcript.IndexOf("\n> ");
+            return end < 0 ? transcript : transcript.Substring(0, end);
         }
 
         /// <summary>

@@ -14,10 +14,9 @@ namespace TalviRen.Tests
         {
             var first = new PhoneRun();
             var login = first.LogIn("9000000111").Send("wait 1").Quit();
-            Assert.StartsWith("== LoginPageForStart ==\nLorneRex\nBurgers, Pizza, Pasta\nLog in or sign up", login);
+            Assert.Contains("== LoginPageForStart ==\nLorneRex\nBurgers, Pizza, Pasta\nLog in or sign up", Start(login));
             var again = new PhoneRun(first.Data).Send("wait 1").Quit();
-            Assert.StartsWith("== CheckIfAllok ==", again);
-            Assert.Contains("Loading your delicious menu...", again);
+            Assert.Contains("== CheckIfAllok ==\nStay tuned!\nLoading your delicious menu...", Start(again));
             Assert.Contains("== TabBarPage ==\n* Saffron Street Phase 7", After(again, "wait 1"));
         }
 
@@ -75,7 +74,7 @@ namespace TalviRen.Tests
             var run = new PhoneRun().LogIn("9000000117");
             var text = run.Send("tap tabLabelInfo", "tap Logout").Quit();
             Assert.Contains("== LoginPageForStart ==", After(text, "tap Logout"));
-            Assert.StartsWith("== LoginPageForStart ==", new PhoneRun(run.Data).Quit());
+            Assert.Contains("== LoginPageForStart ==", Start(new PhoneRun(run.Data).Send("wait 1").Quit()));
         }
 
         [Fact]
