@@ -11,6 +11,7 @@ using Xunit;
 
 namespace TalviRen.Tests
 {
+    [Collection(InProcessPhone.Name)]
     public class BuildTests
     {
         [Fact]

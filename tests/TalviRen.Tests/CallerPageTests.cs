@@ -17,6 +17,7 @@ namespace TalviRen.Tests
     /// Pages the app's start does not reach, opened in this process on the stand-in phone as their callers open them,
     /// once the app itself has logged in and loaded an outlet.
     /// </summary>
+    [Collection(InProcessPhone.Name)]
     public class CallerPageTests
     {
         static App app;
@@ -28,8 +29,6 @@ namespace TalviRen.Tests
         {
             if (app == null)
             {
-                DeviceState.DataFolder = Directory.CreateTempSubdirectory("talviren-test-").FullName;
-                DeviceState.Location = new Location(30.7105, 76.72);
                 var activity = new TalviRen.Droid.MainActivity();
                 var start = new Screen(() => app = (App)activity.OnCreate(), activity.OnBackPressed);
                 start.Start();
@@ -128,6 +127,22 @@ namespace TalviRen.Tests
             Assert.Contains("web view: https://partners.example/direction.asp?id_c=5101", screen.Execute("show"));
             Assert.Contains("== Home ==", screen.Execute("tap backleft.png"));
             Assert.Contains("web view: https://partners.storefront.example/info.asp?id_c=5101", Open(() => new Info()).Execute("show"));
+        }
+    }
+
+    /// <summary>
+    /// Tests that use the app's static state in this process run one at a time, on a phone whose data is a
+    /// folder of its own.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class InProcessPhone : ICollectionFixture<InProcessPhone>
+    {
+        public const string Name = "in-process phone";
+
+        public InProcessPhone()
+        {
+            DeviceState.DataFolder = Directory.CreateTempSubdirectory("talviren-test-").FullName;
+            DeviceState.Location = new Location(30.7105, 76.72);
         }
     }
 }

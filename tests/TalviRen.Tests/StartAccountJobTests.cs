@@ -13,7 +13,7 @@ namespace TalviRen.Tests
         public void J1_start_shows_the_login_screen_then_with_a_saved_customer_the_splash_and_home()
         {
             var first = new PhoneRun();
-            var login = first.LogIn("9000000111").Send("wait 1").Quit();
+            var login = first.LogIn("9000000111").WaitFor("push: this device is customer").Quit();
             Assert.Contains("== LoginPageForStart ==\nLorneRex\nBurgers, Pizza, Pasta\nLog in or sign up", Start(login));
             var again = new PhoneRun(first.Data).Send("wait 1").Quit();
             Assert.Contains("== CheckIfAllok ==\nStay tuned!\nLoading your delicious menu...", Start(again));
