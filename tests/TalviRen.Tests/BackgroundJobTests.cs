@@ -26,7 +26,7 @@ namespace TalviRen.Tests
         {
             int id = Customer("9000000532");
             var text = new PhoneRun().LogIn("9000000532").Quit();
-            Assert.StartsWith("push: initialised for app YOUR_ONESIGNAL_APP_ID", text);
+            Assert.Contains("push: initialised for app YOUR_ONESIGNAL_APP_ID", Start(text));
             Assert.Contains("push: this device is customer " + id, text);
         }
 
