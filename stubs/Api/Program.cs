@@ -133,6 +133,8 @@ oh.MapPost("/DisabledItems/{storeId:int}", async (int storeId, HttpRequest r) =>
     list.Add(new JsonObject { ["ItemType"] = (string)b["ItemType"], ["ItemId"] = (int)b["ItemId"] });
     return J(true);
 });
+oh.MapDelete("/DisabledItems/{storeId:int}/{itemId:int}", (int storeId, int itemId) =>
+    Keyed("DisabledItems", storeId) is JsonArray list && list.Remove(list.FirstOrDefault(x => (int)x["ItemId"] == itemId)) ? J(true) : Results.NotFound());
 oh.MapGet("/Invoice/{orderId:int}", IResult (int orderId) =>
 {
     var o = ById("Orders", "ID", orderId);

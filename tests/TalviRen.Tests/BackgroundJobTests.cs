@@ -14,7 +14,15 @@ namespace TalviRen.Tests
         {
             var run = new PhoneRun(location: "30.7517,76.719").LogIn("9000000531").Send("tap tabLabelMenu", "row listMenu 13", "tap Add to order", "show").WaitFor("> show");
             Api(HttpMethod.Post, "https://api.orderhub.example/api/DisabledItems/101", "{\"ItemType\":\"MenuItem\",\"ItemId\":1006}");
-            var text = run.Send("wait 121", "tap tabLabelMenu").Quit();
+            string text;
+            try
+            {
+                text = run.Send("wait 121", "tap tabLabelMenu").Quit();
+            }
+            finally
+            {
+                Api(HttpMethod.Delete, "https://api.orderhub.example/api/DisabledItems/101/1006", null);
+            }
             Assert.Contains("* Delivery is ₹190.00 away", After(text, "tap Add to order"));
             Assert.Contains("Veg Cheese Burger", After(text, "tap tabLabelMenu"));
             Assert.Contains(" 4. Burgers (2) | [left]", After(text, "tap tabLabelMenu", 2));

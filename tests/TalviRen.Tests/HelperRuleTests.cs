@@ -137,7 +137,7 @@ namespace TalviRen.Tests
         public async Task A_posted_order_gets_a_new_id_and_keeps_its_status()
         {
             var helper = new OrderPostHelper();
-            var id = int.Parse(await helper.PostOrder(new Order { CustomerID = 1, BusinessDetailID = 101, Status = "Pending", OrderTotal = 348 }));
+            var id = int.Parse(await helper.PostOrder(new Order { BusinessDetailID = 101, Status = "Pending", OrderTotal = 348 }));
             Assert.True(id > 1);
             await helper.UpdatedOrder(id, "SentToPrinter", "pay_7");
             var order = await helper.GetOrder(id);
