@@ -70,6 +70,7 @@ namespace TalviRen.Tests
             finally
             {
                 DeviceState.Location = new Location(30.7105, 76.72);
+                DeviceState.LocationPermissionGranted = true;
             }
         });
 

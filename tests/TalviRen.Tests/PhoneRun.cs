@@ -18,7 +18,6 @@ namespace TalviRen.Tests
     sealed class PhoneRun
     {
         public const string NearPhase7 = "30.7105,76.72";
-        public const string NearSector11 = "30.6965,76.8495";
         static readonly string Log = Environment.GetEnvironmentVariable("TALVIREN_API_LOG");
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
