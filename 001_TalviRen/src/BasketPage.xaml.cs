@@ -34,10 +34,6 @@ namespace TalviRen
             {
                 StaticFields.CustomerAddresses = new List<CustomerAddress>();
             }
-            if (StaticFields.CustomerAddressSelected == null)
-            {
-                StaticFields.CustomerAddressSelected = StaticFields.CustomerAddresses.Where(x => x.AddressType != "Car").OrderByDescending(x => x.IsDefault).FirstOrDefault();
-            }
             MessagingCenter.Subscribe<AddressListPage, int>(this, "UpdateDeliverySwitch", (sender, i) => Refresh());
             MessagingCenter.Subscribe<AddCarView, int>(this, "UpdateDeliverySwitch", (sender, i) => Refresh());
             MessagingCenter.Subscribe<PaymentPage, int>(this, "UpdateDeliverySwitch", (sender, i) => Refresh());
@@ -72,7 +68,13 @@ namespace TalviRen
             btnPickup.TextColor = StaticFields.Deliverytype == "c" ? Color.FromHex("A6130C") : Color.Gray;
             btnCar.TextColor = StaticFields.Deliverytype == "Car" ? Color.FromHex("A6130C") : Color.Gray;
 
+            // Delivery goes to the default saved address when none is chosen or a car is.
+            if (StaticFields.CustomerAddressSelected == null || StaticFields.Deliverytype == "d" && StaticFields.CustomerAddressSelected.AddressType == "Car")
+            {
+                StaticFields.CustomerAddressSelected = StaticFields.CustomerAddresses.Where(x => x.AddressType != "Car").OrderByDescending(x => x.IsDefault).FirstOrDefault();
+            }
             var address = StaticFields.CustomerAddressSelected;
+            lblError.IsVisible = false;
             stackAddress.IsVisible = StaticFields.Deliverytype == "d";
             lblAddress.Text = address == null || address.AddressType == "Car" ? "Add a delivery address" : "Deliver to " + address.AddressType + ": " + address.Floor + ", " + address.CompleteAddress;
             lblAddressWarning.IsVisible = btnOtherOutlet.IsVisible = OutOfRange(address);
@@ -91,8 +93,8 @@ namespace TalviRen
 
         /// <summary>
         /// Item total less the loyalty discount (not on items that exclude it, and only from its
-        /// minimum amount) and the voucher (from its minimum order), plus delivery fee (free from the
-        /// outlet's free-delivery amount) and item taxes.
+        /// minimum amount) and the voucher (from its minimum order), plus delivery fee (the band for the
+        /// delivery address, free from its free-delivery amount), item taxes and the outlet's platform fee.
         /// </summary>
         void Calculate()
         {
@@ -122,6 +124,8 @@ namespace TalviRen
             order.ShippingFee = null;
             if (StaticFields.Deliverytype == "d")
             {
+                var address = StaticFields.CustomerAddressSelected;
+                Pages.TabBarPage.SetDeliveryFee(address?.Longitude != null ? new Location(address.Latitude, address.Longitude.Value) : StaticFields.CustomerLocation);
                 order.ShippingFee = store.FreeDeliveryAmount > 0 && itemTotal >= store.FreeDeliveryAmount ? 0 : store.DeliveryFee ?? 0;
             }
             order.TotalTax = Lines.Sum(x => taxHelper.AddItemTax(x).TotalTax);
@@ -139,7 +143,10 @@ namespace TalviRen
             if (order.ShippingFee != null)
                 AddTotal("Delivery Fee", order.ShippingFee.Value);
             AddTotal("Tax", (decimal)order.TotalTax);
-            AddTotal("To pay", itemTotal - (order.Discount ?? 0) - (order.VoucherCodeDiscount ?? 0) + (order.ShippingFee ?? 0) + (decimal)order.TotalTax);
+            var serviceCharge = order.ServiceCharge ?? store.ServiceCharge ?? 0;
+            if (serviceCharge > 0)
+                AddTotal("Platform fee", serviceCharge);
+            AddTotal("To pay", itemTotal - (order.Discount ?? 0) - (order.VoucherCodeDiscount ?? 0) + (order.ShippingFee ?? 0) + (decimal)order.TotalTax + serviceCharge);
         }
 
         void AddTotal(string text, decimal amount)
@@ -263,6 +270,7 @@ namespace TalviRen
 
         async void btnCheckout_Clicked(object sender, EventArgs e)
         {
+            Calculate();
             lblError.IsVisible = true;
             if (StaticFields.Deliverytype == "d")
             {
@@ -289,11 +297,7 @@ namespace TalviRen
                 return;
             }
             lblError.IsVisible = false;
-            await Navigation.PushModalAsync(new NavigationPage(new PaymentPage())
-            {
-                BarBackgroundColor = Color.FromHex("1A2155"),
-                BarTextColor = Color.White
-            });
+            await Navigation.PushAsync(new PaymentPage());
         }
     }
 }

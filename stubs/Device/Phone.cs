@@ -74,6 +74,18 @@ namespace StandIn
             if (root == null || !root.SendBackButtonPressed()) Closed = true;
         }
 
+        // As Android does when the app sets a new main page: the new page replaces the whole window, so the modal pages
+        // shown over the old one go with it.
+        internal static void NewWindowOnMainPage(Application app)
+        {
+            app.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != nameof(Application.MainPage)) return;
+                var navigation = app.MainPage.Navigation;
+                for (int i = navigation.ModalStack.Count; i > 0; i--) navigation.PopModalAsync(false);
+            };
+        }
+
         // A native message (e.g. ShowMessage("TOAST", "Saved")), printed with the next screen as "TOAST Saved".
         public static void ShowMessage(string kind, string text)
         {

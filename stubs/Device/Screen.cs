@@ -71,7 +71,7 @@ namespace StandIn
             top = null;
             printed = null;
             var sb = new StringBuilder();
-            Phone.Invoke(() => { createApp().SendStart(); return 0; }, true);
+            Phone.Invoke(() => { var app = createApp(); Phone.NewWindowOnMainPage(app); app.SendStart(); return 0; }, true);
             return Finish(sb);
         }
 

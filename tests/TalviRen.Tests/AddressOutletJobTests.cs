@@ -39,10 +39,11 @@ namespace TalviRen.Tests
         {
             int id = Customer("9000000424");
             var text = AtBasket("9000000424").Send("tap Change address", "tap Add Address", "tap searchBarFrame", "type searchText sec", "type searchText sector 11",
-                "row locationsListView 0", "tap Enter complete address", "tap Save address", "type entryAddress Flat 7", "tap Save address").Quit();
+                "row locationsListView 0", "tap searchBarFrame", "back", "tap Enter complete address", "tap Save address", "type entryAddress Flat 7", "tap Save address").Quit();
             Assert.EndsWith("list locationsListView:", After(text, "type searchText sec"));
             Assert.Contains(" 0. Sector 11 Market Sector 11, Panchkula, Haryana, India", After(text, "type searchText sector 11"));
             Assert.Contains("Sector 11\nPanchkula, Haryana", After(text, "row locationsListView 0"));
+            Assert.Contains("{searchText: (", After(text, "tap searchBarFrame", 2));
             Assert.Contains("{entryAddress1: Sector 11, Panchkula, Haryana}", After(text, "tap Enter complete address"));
             Assert.Contains("Please enter your house address", After(text, "tap Save address"));
             Assert.Contains("Deliver to Home: Flat 7, Sector 11, Panchkula, Haryana", After(text, "tap Save address", 2));
@@ -74,7 +75,8 @@ namespace TalviRen.Tests
         [Fact]
         public void J27_changing_outlet_by_state_and_city_makes_home_and_menu_the_new_outlets()
         {
-            var text = new PhoneRun().LogIn("9000000427").Send("tap Saffron Street Phase 7", "row cityList 0", "row cityList 0", "tap Order Now", "tap tabLabelMenu").Quit();
+            var text = new PhoneRun().LogIn("9000000427").Send("tap Saffron Street Phase 7", "row cityList 0", "row cityList 0", "tap Order Now", "tap tabLabelMenu",
+                "tap tabLabelHome", "tap Saffron Street Sector 11", "tap Use current location", "tap tabLabelMenu").Quit();
             Assert.Contains(" 0. Haryana | 1 Cities, 1 outlets\n 1. Punjab | 2 Cities, 3 outlets", After(text, "tap Saffron Street Phase 7"));
             Assert.Contains(" 0. Panchkula | 1 outlets", After(text, "row cityList 0"));
             var home = After(text, "tap Order Now");
@@ -82,6 +84,9 @@ namespace TalviRen.Tests
             Assert.Contains("* Veg Thali", home);
             Assert.DoesNotContain("Paneer Tikka", home);
             Assert.Contains(" 1. Veg Thali | ₹199.00", After(text, "tap tabLabelMenu"));
+            Assert.Contains("== SelectOutLet ==", After(text, "tap Saffron Street Sector 11"));
+            Assert.Contains("* Saffron Street Phase 7", After(text, "tap Use current location"));
+            Assert.Contains(" 1. Spicy | Paneer Tikka | ₹249.00", After(text, "tap tabLabelMenu", 2));
         }
 
         [Fact]

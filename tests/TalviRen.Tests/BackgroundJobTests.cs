@@ -12,7 +12,10 @@ namespace TalviRen.Tests
         [Fact]
         public void J31_the_refresh_drops_a_disabled_item_and_the_fee_band_follows_the_distance()
         {
-            var run = new PhoneRun(location: "30.7517,76.719").LogIn("9000000531").Send("tap tabLabelMenu", "row listMenu 13", "tap Add to order", "show").WaitFor("> show");
+            Api(HttpMethod.Post, "https://api.ixriza.example/api/ACustomerAddress", "{\"CustomerId\":" + Customer("9000000531") + ",\"AddressType\":\"Home\",\"Floor\":\"Tower 9\","
+                + "\"CompleteAddress\":\"Zirakpur road\",\"Latitude\":30.7792,\"Longitude\":76.719,\"IsDefault\":true}");
+            var run = new PhoneRun(location: "30.7517,76.719").LogIn("9000000531").Send("tap tabLabelMenu", "row listMenu 13", "tap Add to order", "wait 121",
+                "tap frameCheckOut", "back", "show").WaitFor("> show");
             Api(HttpMethod.Post, "https://api.orderhub.example/api/DisabledItems/101", "{\"ItemType\":\"MenuItem\",\"ItemId\":1006}");
             string text;
             try
@@ -24,6 +27,8 @@ namespace TalviRen.Tests
                 Api(HttpMethod.Delete, "https://api.orderhub.example/api/DisabledItems/101/1006", null);
             }
             Assert.Contains("* Delivery is ₹190.00 away", After(text, "tap Add to order"));
+            Assert.Contains("Delivery Fee\n₹60.00", After(text, "tap frameCheckOut"));
+            Assert.Contains("* Delivery is ₹340.00 away", After(text, "back"));
             Assert.Contains("Veg Cheese Burger", After(text, "tap tabLabelMenu"));
             Assert.Contains(" 4. Burgers (2) | [left]", After(text, "tap tabLabelMenu", 2));
             Assert.DoesNotContain("Veg Cheese Burger", After(text, "tap tabLabelMenu", 2));

@@ -55,7 +55,9 @@ namespace TalviRen.Tests
         public void TabBarView_shows_the_outlet_its_tabs_add_items_and_open_the_basket()
         {
             var screen = Open(() => new NavigationPage(new ContentPage { Content = new TabBarView() }));
-            Assert.Contains("Phase 7, Mohali", screen.Execute("show"));
+            var home = screen.Execute("show");
+            Assert.Contains("Phase 7, Mohali", home);
+            Assert.DoesNotContain("Active Orders", home);
             Assert.Contains(" 1. Paneer Tikka", screen.Execute("tap tabLabelMenu"));
             Assert.Contains("Paneer Tikka\nCottage cheese cubes", screen.Execute("row listMenu 1"));
             Assert.Contains("[1]", screen.Execute("tap Add to order"));

@@ -75,12 +75,13 @@ namespace TalviRen.Tests
         }
 
         /// <summary>
-        /// Logs in with a phone number and the code the stub API texted to it.
+        /// Logs in with a phone number and the code the stub API texts to it for this login.
         /// </summary>
         public PhoneRun LogIn(string phone)
         {
+            int nth = Regex.Matches(File.ReadAllText(Log), "SMS to " + phone + ": ").Count + 1;
             Send("type entryPhone " + phone, "tap Continue");
-            return Send("type entryOTP " + Otp(phone), "tap Submit", "wait 1");
+            return Send("type entryOTP " + Otp(phone, nth), "tap Submit", "wait 1");
         }
 
         /// <summary>

@@ -239,6 +239,7 @@ namespace TalviRen.ErrorPages
                     return;
                 }
                 await Navigation.PushPopupAsync(new TransparentModel(new SelectLocationListView(), MoveAnimationOptions.Bottom), true);
+                _tapCount = 0;
                 searchBarFrame.IsVisible = false;
             }
             catch

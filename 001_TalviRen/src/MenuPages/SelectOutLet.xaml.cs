@@ -46,10 +46,9 @@ namespace TalviRen.MenuPages
             {
                 Loader.IsVisible = true;
                 MainStack.IsVisible = false;
-                StaticFields.AppOpenedJustNow = true;
                 await locationHelper.GetLocation();
                 var spinner = new MainLoadingHelper();          
-                   await spinner.UpdateAllMenu(false);                
+                   await spinner.UpdateAllMenu(true);                
              
                 await Navigation.PopModalAsync();
                 MessagingCenter.Send(this, "OutletChanged", 1);

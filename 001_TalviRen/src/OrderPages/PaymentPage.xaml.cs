@@ -450,7 +450,7 @@ namespace TalviRen.OrderPages
             else
                 StaticFields.Deliverytype = "d";
             MessagingCenter.Send(this, "UpdateDeliverySwitch", 0);
-            await Navigation.PopModalAsync();
+            await Navigation.PopAsync();
         }
     }
 }

@@ -25,6 +25,7 @@ namespace TalviRen.Pages
                 BarBackgroundColor = Color.FromHex("1A2155"),
                 BarTextColor = Color.White
             });
+            _tapCount = 0;
         }
 
         async void Searchclicked(object sender, EventArgs e)

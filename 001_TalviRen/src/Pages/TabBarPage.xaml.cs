@@ -324,37 +324,33 @@ namespace TalviRen.Pages
 
                 StaticFields.CurrentStoreInfo.DeliveryMaxDistance = data.OrderByDescending(x => x.DistaneTo).FirstOrDefault().DistaneTo;
 
-                if (StaticFields.CustomerLocation != null)
-                {
-                    double distance = Location.CalculateDistance((double)StaticFields.CurrentStoreInfo.Lat.Value, (double)StaticFields.CurrentStoreInfo.Long.Value, StaticFields.CustomerLocation.Latitude, StaticFields.CustomerLocation.Longitude, DistanceUnits.Kilometers);
-
-
-                    var eligibleDeliveryFee = data.FirstOrDefault(x => x.DistanceFrom <= distance && x.DistaneTo >= distance);
-
-                    if (eligibleDeliveryFee != null)
-                    {
-                        StaticFields.CurrentDeliveryFee = eligibleDeliveryFee;
-                        if (eligibleDeliveryFee.FreeOrderAmount != null && eligibleDeliveryFee.FreeOrderAmount > 0)
-                        {
-                            StaticFields.CurrentStoreInfo.FreeDeliveryAmount = Convert.ToInt32(eligibleDeliveryFee.FreeOrderAmount);
-                        }
-
-
-
-                        StaticFields.CurrentStoreInfo.DeliveryFee = eligibleDeliveryFee.DeliveryFee1;
-                        StaticFields.CurrentStoreInfo.MinimumDeliveryAmount = (decimal)eligibleDeliveryFee.MinimumOrderAmount;
-
-
-                    }
-                }
-
-
-               
+                SetDeliveryFee(StaticFields.CustomerLocation);
             }
+        }
 
+        /// <summary>
+        /// Prices delivery (fee, minimum order, free-delivery amount) with the band of StaticFields.DeliveryFees
+        /// for the distance from the outlet to where the order goes.
+        /// </summary>
+        public static void SetDeliveryFee(Location location)
+        {
+            if (location != null && StaticFields.DeliveryFees != null)
+            {
+                double distance = Location.CalculateDistance((double)StaticFields.CurrentStoreInfo.Lat.Value, (double)StaticFields.CurrentStoreInfo.Long.Value, location.Latitude, location.Longitude, DistanceUnits.Kilometers);
 
-          
+                var eligibleDeliveryFee = StaticFields.DeliveryFees.FirstOrDefault(x => x.DistanceFrom <= distance && x.DistaneTo >= distance);
 
+                if (eligibleDeliveryFee != null)
+                {
+                    StaticFields.CurrentDeliveryFee = eligibleDeliveryFee;
+                    if (eligibleDeliveryFee.FreeOrderAmount != null && eligibleDeliveryFee.FreeOrderAmount > 0)
+                    {
+                        StaticFields.CurrentStoreInfo.FreeDeliveryAmount = Convert.ToInt32(eligibleDeliveryFee.FreeOrderAmount);
+                    }
+                    StaticFields.CurrentStoreInfo.DeliveryFee = eligibleDeliveryFee.DeliveryFee1;
+                    StaticFields.CurrentStoreInfo.MinimumDeliveryAmount = (decimal)eligibleDeliveryFee.MinimumOrderAmount;
+                }
+            }
         }
 
 
@@ -379,6 +375,7 @@ namespace TalviRen.Pages
 
 
             await Navigation.PopToRootAsync();
+            StaticFields.canGoBack = true;
             BrowseMenuFrame.IsVisible = true;
             infoViewStack.IsVisible = true;
 

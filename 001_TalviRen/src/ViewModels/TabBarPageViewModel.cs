@@ -74,6 +74,10 @@ namespace TalviRen.ViewModels
                 await UpdateStoreInfoOultLetPagePage(sender, i);
 
             });
+            MessagingCenter.Subscribe<SelectOutLet, int>(this, "OutletChanged", async (sender, i) =>
+            {
+                await UpdateStoreInfoOultLetPagePage(sender, i);
+            });
             MessagingCenter.Subscribe<SelectAnotherOutlet, int>(this, "OutletChanged", async (sender, i) =>
             {
 
@@ -152,7 +156,7 @@ namespace TalviRen.ViewModels
                 AddTrendingItems();
             }
         }
-        private async Task UpdateStoreInfoOultLetPagePage(SearchOutlet sender, int i)
+        private async Task UpdateStoreInfoOultLetPagePage(object sender, int i)
         {
             if (StaticFields.CurrentStore != null)
             {
