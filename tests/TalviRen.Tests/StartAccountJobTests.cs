@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net.Http;
 using Xunit;
 using static TalviRen.Tests.PhoneRun;
@@ -89,7 +90,9 @@ namespace TalviRen.Tests
         [Fact]
         public void J9_profile_order_history_and_saved_cards_show_the_customer()
         {
-            var text = new PhoneRun().LogIn("9876543210").Send("tap tabLabelInfo", "tap Profile", "tap Close", "tap Order history", "tap Close", "tap Saved cards").Quit();
+            var run = new PhoneRun();
+            var text = run.LogIn("9876543210").Send("tap tabLabelInfo", "tap Profile", "tap Close", "tap Order history", "tap Close", "tap Saved cards").Quit();
+            Assert.DoesNotContain("asha@123", File.ReadAllText(Path.Combine(run.Data, "preferences.json")));
             Assert.Contains("Name: Asha", After(text, "tap Profile"));
             var history = After(text, "tap Order history");
             Assert.Contains("Order #1 | 02 Nov 2025 | Completed", history);

@@ -137,7 +137,7 @@ namespace TalviRen.APIPost
                         streamWriter.Write(data);
                     }
 
-                    var response = await Task.Run(async () => { return await myWebRequest.GetResponseAsync(); });
+                    using var response = await Task.Run(async () => { return await myWebRequest.GetResponseAsync(); });
                     Stream stream = response.GetResponseStream();
                     StreamReader sr = new StreamReader(stream, Encoding.Default);
 

@@ -36,6 +36,10 @@ namespace TalviRen.APIPost
 					{
 						hour = hour + 12;
 					}
+					else if (timeIdentifier.ToLower() == "am" && hour == 12)
+					{
+						hour = 0;
+					}
 					// The clock-time path uses today's date, not orderDate.
 					DateTime preprationDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hour, min, 0);
 

@@ -72,6 +72,17 @@ namespace TalviRen.ErrorPages
 
         }
 
+        // The map's address timer runs only while the page that shows this view is on screen.
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent is Page page)
+            {
+                page.Appearing += (s, e) => mapScrollTimer.Start();
+                page.Disappearing += (s, e) => mapScrollTimer.Stop();
+            }
+        }
+
         /// <summary>
         /// Locations the selected.
         /// </summary>
@@ -196,6 +207,7 @@ namespace TalviRen.ErrorPages
         [Obsolete]
         private async void btnContimueclicked(object sender, EventArgs e)
         {
+            MessagingCenter.Unsubscribe<AddCompletedAddressView, int>(this, "UpdateDeliverySwitch");
             MessagingCenter.Subscribe<AddCompletedAddressView, int>(this, "UpdateDeliverySwitch", addressAdded);
             await Navigation.PushPopupAsync(new TransparentModel(new UserPages.AddCompletedAddressView(_customerAddress), MoveAnimationOptions.Bottom), true);
         }
@@ -293,8 +305,8 @@ namespace TalviRen.ErrorPages
             try
             {
 
-                StaticFields.CurrentStoreInfo = e.Item as StoreInfo;
-                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(StaticFields.CurrentStoreInfo.ID);
+                var selectedStore = e.Item as StoreInfo;
+                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(selectedStore.ID) ?? throw new InvalidOperationException("Outlet not found");
                 if (StaticFields.CurrentStore == null)
                 {
                     StaticFields.CurrentStore = new Store();
@@ -317,7 +329,7 @@ namespace TalviRen.ErrorPages
             }
             catch
             {
-
+                await Application.Current.MainPage.DisplayAlert("Something went wrong", "Please try again", "Ok");
 
             }
 

@@ -18,8 +18,9 @@ namespace TalviRen.Helper
                 var signature = "YOUR_OTP_HASH_KEY";
                 // Both values are escaped so a leading plus or spaces survive the query string.
                 var webRequest = WebRequest.Create($"https://api.ordering.example/api/AOtp?mobileNumber={Uri.EscapeDataString(mobileNumber ?? string.Empty)}&otp={Uri.EscapeDataString(otp ?? string.Empty)}&hashKey={signature}");
-                System.IO.Stream dataStream = (await webRequest.GetResponseAsync()).GetResponseStream();
-                var reader = new StreamReader(dataStream);
+                using var response = await webRequest.GetResponseAsync();
+                System.IO.Stream dataStream = response.GetResponseStream();
+                using var reader = new StreamReader(dataStream);
                 var responseFromserver = await reader.ReadToEndAsync();
                 bool ret = Convert.ToBoolean(responseFromserver);
                 return ret;

@@ -4,6 +4,7 @@ using Xamarin.Essentials;
 using System.Linq;
 using System.Collections.Generic;
 using System.Net;
+using System.Globalization;
 using System.Xml;
 using System.Threading.Tasks;
 
@@ -28,10 +29,10 @@ namespace TalviRen.Helper
                 XmlDocument xmldoc = new XmlDocument();
                 xmldoc.LoadXml(data);
                 double longitude;
-                if (!double.TryParse(xmldoc.GetElementsByTagName("lng")[0].InnerText, out longitude))
+                if (!double.TryParse(xmldoc.GetElementsByTagName("lng")[0]?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out longitude))
                     return null;
                 double latitude;
-                if (!double.TryParse(xmldoc.GetElementsByTagName("lat")[0].InnerText, out latitude))
+                if (!double.TryParse(xmldoc.GetElementsByTagName("lat")[0]?.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out latitude))
                     return null;
 
                 return new Coords { Longitude = longitude, Latitude = latitude };
@@ -50,11 +51,15 @@ namespace TalviRen.Helper
             {
                 StaticFields.AllOutlets = await storeInfoHelper.GetMultiStores(28);
             }
-            // Larger than any distance on Earth in km, so the first outlet always becomes the
-            // initial nearest.
+            // Larger than any distance on Earth in km, so the first outlet with a position always
+            // becomes the initial nearest.
             double minDist = 9999999;
             foreach (var storeInfo in StaticFields.AllOutlets)
             {
+                if (storeInfo.Lat == null || storeInfo.Long == null)
+                {
+                    continue;
+                }
                 double dist = Location.CalculateDistance(storeInfo.Lat.Value, storeInfo.Long.Value, location.Latitude, location.Longitude, DistanceUnits.Kilometers);
                 if (dist < minDist)
                 {

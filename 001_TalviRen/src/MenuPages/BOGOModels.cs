@@ -321,7 +321,7 @@ namespace TalviRen.MenuPages
                 foreach (var extra in itemsToDisplay)
                 {
                     selectedMenu = selectedMenu + extra.Topping + " x " + extra.Selected + " ,";
-                    extraTotalPrice = extraTotalPrice + (double)extra.ToppingPrice * extra.Selected;
+                    extraTotalPrice = extraTotalPrice + (double)(extra.ToppingPrice ?? 0) * extra.Selected;
                 }
                 itemModel.DisplayName = selectedMenu.Substring(0, selectedMenu.Length - 2);
             }
@@ -336,14 +336,14 @@ namespace TalviRen.MenuPages
             {
                 if (SecondPizzaSelected == null)
                 {
-                    Price = Price - (decimal)extraItem.ToppingPrice;
+                    Price = Price - (decimal)(extraItem.ToppingPrice ?? 0);
                 }
                 else
                 {
                     if (extraItem.ToppingPrice > SecondPizzaSelected.ToppingPrice)
                     {
-                        Price = Price - (decimal)extraItem.ToppingPrice;
-                        Price = Price + (decimal)SecondPizzaSelected.ToppingPrice;
+                        Price = Price - (decimal)(extraItem.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(SecondPizzaSelected.ToppingPrice ?? 0);
                     }
                 }
                 FirstPizzaSelected = null;
@@ -352,21 +352,21 @@ namespace TalviRen.MenuPages
             {
                 if (FirstPizzaSelected == null)
                 {
-                    Price = Price - (decimal)extraItem.ToppingPrice;
+                    Price = Price - (decimal)(extraItem.ToppingPrice ?? 0);
                 }
                 else
                 {
                     if (extraItem.ToppingPrice > FirstPizzaSelected.ToppingPrice)
                     {
-                        Price = Price - (decimal)extraItem.ToppingPrice;
-                        Price = Price + (decimal)FirstPizzaSelected.ToppingPrice;
+                        Price = Price - (decimal)(extraItem.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(FirstPizzaSelected.ToppingPrice ?? 0);
                     }
                 }
                 SecondPizzaSelected = null;
             }
             else
             {
-                Price = Price - (decimal)extraItem.ToppingPrice;
+                Price = Price - (decimal)(extraItem.ToppingPrice ?? 0);
             }
 
 
@@ -443,7 +443,7 @@ namespace TalviRen.MenuPages
                 string selectedMenu = "Extras :";
                 foreach (var extra in itemsToDisplay)
                 {
-                    extraTotalPrice = extraTotalPrice + (double)extra.ToppingPrice * extra.Selected;
+                    extraTotalPrice = extraTotalPrice + (double)(extra.ToppingPrice ?? 0) * extra.Selected;
                     selectedMenu = selectedMenu + extra.Topping + " x " + extra.Selected + ",";
                 }
                 itemModel.DisplayName = selectedMenu.Substring(0, selectedMenu.Length - 1);
@@ -459,14 +459,14 @@ namespace TalviRen.MenuPages
             {
                 if (SecondPizzaSelected == null)
                 {
-                    Price = Price + (decimal)e.ToppingPrice;
+                    Price = Price + (decimal)(e.ToppingPrice ?? 0);
                 }
                 else
                 {
                     if (e.ToppingPrice > SecondPizzaSelected.ToppingPrice)
                     {
-                        Price = Price - (decimal)SecondPizzaSelected.ToppingPrice;
-                        Price = Price + (decimal)e.ToppingPrice;
+                        Price = Price - (decimal)(SecondPizzaSelected.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(e.ToppingPrice ?? 0);
                     }
                 }
                 FirstPizzaSelected = e;
@@ -475,21 +475,21 @@ namespace TalviRen.MenuPages
             {
                 if (FirstPizzaSelected == null)
                 {
-                    Price = Price + (decimal)e.ToppingPrice;
+                    Price = Price + (decimal)(e.ToppingPrice ?? 0);
                 }
                 else
                 {
                     if (e.ToppingPrice > FirstPizzaSelected.ToppingPrice)
                     {
-                        Price = Price - (decimal)FirstPizzaSelected.ToppingPrice;
-                        Price = Price + (decimal)e.ToppingPrice;
+                        Price = Price - (decimal)(FirstPizzaSelected.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(e.ToppingPrice ?? 0);
                     }
                 }
                 SecondPizzaSelected = e;
             }
             else
             {
-                Price = Price + (decimal)e.ToppingPrice;
+                Price = Price + (decimal)(e.ToppingPrice ?? 0);
             }
 
             if (extraItem.Selected > 0)
@@ -504,7 +504,7 @@ namespace TalviRen.MenuPages
                 (stack.Children[0] as Image).Source = ImageSource.FromFile("GreenDot");
             }
 
-            if (extraItem.Selected >= itemModel.MinQty)
+            if (itemModel.ExtraItem.MenuToppings.Sum(x => x.Selected) >= itemModel.MinQty)
             {
                 if (itemModel.MinQty > 0)
                 {
@@ -662,8 +662,8 @@ namespace TalviRen.MenuPages
                 orderItem.IsDiscountNotAllowed = true;
                 BogoHelper.setItemtoBogoList();
             }
-            var menu = category.MenuItems.FirstOrDefault(x => x.Id == _menuItem.Id);
-            menu.OrderItems.Add(orderItem);
+            var menu = category?.MenuItems.FirstOrDefault(x => x.Id == _menuItem.Id);
+            menu?.OrderItems.Add(orderItem);
             ClearOrder();
             MessagingCenter.Send<BOGOModels, MenuItem>(this, "AddOrderItem", _menuItem);
             await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync();

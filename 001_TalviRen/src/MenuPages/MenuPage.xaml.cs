@@ -40,6 +40,12 @@ namespace TalviRen.MenuPages
             loadCategories();
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            OnItemAdded -= MenuPage_OnItemAdded;
+        }
+
         bool cat1, cat2, cat3, cat4, cat5, cat6 = false;
         protected override bool OnBackButtonPressed()
         {

@@ -47,7 +47,7 @@ namespace TalviRen.MenuPages
                 Loader.IsVisible = true;
                 cityList.IsVisible = false;
                 int storeId = Convert.ToInt32((sender as Button).CommandParameter);
-                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId);
+                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId) ?? throw new InvalidOperationException("Outlet not found");
 
                 if (StaticFields.CurrentStore == null)
                 {
@@ -71,7 +71,9 @@ namespace TalviRen.MenuPages
             }
             catch
             {
-
+                Loader.IsVisible = false;
+                cityList.IsVisible = true;
+                await DisplayAlert("Something went wrong", "Please try again", "Ok");
             }
 
         }

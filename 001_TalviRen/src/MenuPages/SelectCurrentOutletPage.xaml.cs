@@ -50,7 +50,7 @@ namespace TalviRen.MenuPages
                 Loader.IsVisible = true;
                 cityList.IsVisible = false;
                 var storeId = Convert.ToInt32((sender as Button).CommandParameter);
-                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId);
+                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId) ?? throw new InvalidOperationException("Outlet not found");
                 if(StaticFields.CurrentStore==null)
                 {
                     StaticFields.CurrentStore = new Store();
@@ -73,7 +73,9 @@ namespace TalviRen.MenuPages
             }
             catch
             {
-
+                Loader.IsVisible = false;
+                cityList.IsVisible = true;
+                await DisplayAlert("Something went wrong", "Please try again", "Ok");
             }
         }
 
@@ -89,8 +91,8 @@ namespace TalviRen.MenuPages
             {
                 _tapCount = 0; return;
             }
-            _tapCount = 0;
             await Navigation.PushAsync(new SearchOutlet());
+            _tapCount = 0;
         }
     }
 }

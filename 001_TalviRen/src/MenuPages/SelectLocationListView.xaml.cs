@@ -71,8 +71,13 @@ namespace TalviRen.MenuPages
                 return;
             }
 
-            var result = await googleMapsApi.GetPlaces(searchText.Text);
-
+            var query = searchText.Text;
+            var result = await googleMapsApi.GetPlaces(query);
+            // A reply for older text is dropped once the text has changed.
+            if (query != searchText.Text)
+            {
+                return;
+            }
             locationsListView.ItemsSource = result.AutoCompletePlaces;
         }
 

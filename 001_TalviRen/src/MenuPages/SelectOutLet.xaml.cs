@@ -56,7 +56,9 @@ namespace TalviRen.MenuPages
             }
             catch
             {
-               
+                Loader.IsVisible = false;
+                MainStack.IsVisible = true;
+                await DisplayAlert("Something went wrong", "Please try again", "Ok");
             }
             
 
@@ -74,6 +76,7 @@ namespace TalviRen.MenuPages
 
             var item = e.Item as StateListData;
             await Navigation.PushAsync(new SelectOutletCitiesPage(item.StateName));
+            _tapCount = 0;
         }
 
         private async void SearchBar_Focused(object sender, FocusEventArgs e)
@@ -86,6 +89,7 @@ namespace TalviRen.MenuPages
                 return;
             }           
             await Navigation.PushAsync(new SearchOutlet());
+            _tapCount = 0;
         }
 
         private async void ImageButton_Clicked(object sender, EventArgs e)
@@ -102,9 +106,9 @@ namespace TalviRen.MenuPages
                 _tapCount = 0;
                 return;
             }
-            _tapCount = 0;
 
             await Navigation.PushAsync(new SearchOutlet());
+            _tapCount = 0;
 
         }
     }

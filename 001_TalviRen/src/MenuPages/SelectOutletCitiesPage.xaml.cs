@@ -92,6 +92,7 @@ namespace TalviRen.MenuPages
 			CityListData SelectedCity = e.Item as CityListData;
 
 			await Navigation.PushAsync(new SelectCurrentOutletPage(SelectedCity.CityName));
+			_tapCount = 0;
 
 		}
 
@@ -104,6 +105,7 @@ namespace TalviRen.MenuPages
 				return;
 			}
 			await Navigation.PushAsync(new SearchOutlet());
+			_tapCount = 0;
 		}
 
 		private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -114,9 +116,9 @@ namespace TalviRen.MenuPages
 				_tapCount = 0;
 				return;
 			}
-			// Reset before navigating so the next tap here is not dropped.
-			_tapCount = 0;
+			// Reset once navigated so the next tap here is not dropped.
 			await Navigation.PushAsync(new SearchOutlet());
+			_tapCount = 0;
 		}
 	}
 

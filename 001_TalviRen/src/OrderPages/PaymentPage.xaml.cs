@@ -210,9 +210,18 @@ namespace TalviRen.OrderPages
                     razorPayload.CustomerPhone = order.Phone;
                     razorPayload.RazorUserName = StaticFields.RazorKey;
                     razorPayload.RazorPassword = StaticFields.RazorSecret;
+                    MessagingCenter.Unsubscribe<RazorResp>(this, "PaymentResponse");
                     MessagingCenter.Subscribe<RazorResp>(this, "PaymentResponse", razorPayRsponse);
                     MessagingCenter.Send(razorPayload, "PayNow");
                 }
+            }
+            else
+            {
+                Loader.IsVisible = false;
+                topFrame.IsVisible = true;
+                scroll.IsVisible = true;
+                StaticFields.canGoBack = true;
+                await DisplayAlert("Something went wrong", "Please try again", "Ok");
             }
         }
         private async void razorPayRsponse(RazorResp value)

@@ -174,6 +174,7 @@ namespace TalviRen.Pages
                 _tapCount = 0; return;
             }
             Xamarin.Essentials.Launcher.OpenAsync(new Uri("tel:" + StaticFields.CurrentStoreInfo.Phone));
+            _tapCount = 0;
         }
         void PartnerWithUs()
         {

@@ -130,7 +130,8 @@ namespace TalviRen.Pages
                     {
 
 
-                        boxviewAnnoucement.IsVisible = false;
+                        viewModel.boxviewAnnoucement = false;
+                        viewModel.frameOffline = false;
 
 
 

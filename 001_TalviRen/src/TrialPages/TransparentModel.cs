@@ -25,7 +25,6 @@ namespace TalviRen.TrialPages
 
         protected override bool OnBackgroundClicked()
         {
-            Navigation.PopAsync();
             return base.OnBackgroundClicked();
         }
     }

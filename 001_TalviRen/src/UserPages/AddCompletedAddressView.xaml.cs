@@ -150,7 +150,7 @@ namespace TalviRen.UserPages
             {
                 IsDefault = true,
                 CustomerId = StaticFields.CurrentCustomer.ID,
-                AddressType = selectedAddressType,
+                AddressType = selectedAddressType == "Other" && !string.IsNullOrEmpty(entryAddressType.Text) ? entryAddressType.Text : selectedAddressType,
                 CompleteAddress = this.entryAddress1.Text,
                 Floor = this.entryAddress.Text,
                 Landmark = this.entryAddress2.Text,

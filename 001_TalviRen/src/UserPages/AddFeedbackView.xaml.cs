@@ -63,7 +63,10 @@ namespace TalviRen.UserPages
                 Feedback.TimeAt = DateTime.Now;
                 await PopupNavigation.PopAsync(true);
                 MessagingCenter.Send(this, "FeedbackAdded", Feedback);
-                await Helper.PostOrderFeedback(Feedback);
+                if (await Helper.PostOrderFeedback(Feedback) == 0)
+                {
+                    await Application.Current.MainPage.DisplayAlert("Something went wrong", "Your feedback was not saved, please try again", "Ok");
+                }
                 if (Feedback.RatingStart > 3)
                 {
                     try

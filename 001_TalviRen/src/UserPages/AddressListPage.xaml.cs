@@ -104,12 +104,13 @@ namespace TalviRen.UserPages
             StaticFields.CustomerAddresses.Remove(address);
             listViewAddresses.ItemsSource = null;
             BindAddresses();
-            if (StaticFields.CustomerAddresses.Count > 0)
+            // Only a deleted (or missing) selection moves to the first address.
+            if (StaticFields.CustomerAddresses.Count > 0 && (StaticFields.CustomerAddressSelected == null || StaticFields.CustomerAddressSelected.Id == id))
             {
                 StaticFields.CustomerAddresses.First().IsDefault = true;
                 StaticFields.CustomerAddressSelected = StaticFields.CustomerAddresses.First();
             }
-            else
+            else if (StaticFields.CustomerAddresses.Count == 0)
             {
                 StaticFields.CustomerAddressSelected = null;
             }

@@ -113,7 +113,7 @@ namespace TalviRen.UserPages
                             NotificationService.CreateExternalUserId(customer.ID.ToString());
                             Preferences.Set("CustomerEmail", customer.Email);
                             Preferences.Set("CustomerPhone", customer.Phone);
-                            Preferences.Set("CustomerPassword", customer.Pswd);
+                            await SecureStorage.SetAsync("CustomerPassword", customer.Pswd);
                             StaticFields.CustomerAddresses = await customerPostHelper.GetCustomerAddresses();
                             if (!string.IsNullOrEmpty(customer.PostalCode))
                             {

@@ -120,7 +120,7 @@ namespace TalviRen.UserPages
                                 NotificationService.CreateExternalUserId(customer.ID.ToString());
                                 Preferences.Set("CustomerEmail", customer.Email);
                                 Preferences.Set("CustomerPhone", customer.Phone);
-                                Preferences.Set("CustomerPassword", customer.Pswd);
+                                await SecureStorage.SetAsync("CustomerPassword", customer.Pswd);
 
                                 StaticFields.CustomerAddresses = await customerPostHelper.GetCustomerAddresses();
 
@@ -214,7 +214,7 @@ namespace TalviRen.UserPages
                 NotificationService.CreateExternalUserId(customer.ID.ToString());
                 Preferences.Set("CustomerEmail", customer.Email);
                 Preferences.Set("CustomerPhone", customer.Phone);
-                Preferences.Set("CustomerPassword", customer.Pswd);
+                await SecureStorage.SetAsync("CustomerPassword", customer.Pswd);
 
                 StaticFields.CustomerAddresses = await customerPostHelper.GetCustomerAddresses();
 

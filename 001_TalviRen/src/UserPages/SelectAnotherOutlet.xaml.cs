@@ -42,7 +42,7 @@ namespace TalviRen.UserPages
                 cityList.IsVisible = false;
 
                 int storeId = Convert.ToInt32((sender as Button).CommandParameter);
-                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId);
+                StaticFields.CurrentStoreInfo = await storeInfoHelper.GetStoreInfo(storeId) ?? throw new InvalidOperationException("Outlet not found");
                 if (StaticFields.CurrentStore == null)
                 {
                     StaticFields.CurrentStore = new Store();
@@ -61,6 +61,9 @@ namespace TalviRen.UserPages
                 cityList.IsVisible = true;
             }
             catch {
+                Loader.IsVisible = false;
+                cityList.IsVisible = true;
+                await Application.Current.MainPage.DisplayAlert("Something went wrong", "Please try again", "Ok");
             }
         }
     }

@@ -45,7 +45,7 @@ namespace TalviRen.UserPages
             NotificationService.CreateExternalUserId(customer.ID.ToString());
             Preferences.Set("CustomerEmail", customer.Email);
             Preferences.Set("CustomerPhone", customer.Phone);
-            Preferences.Set("CustomerPassword", customer.Pswd);
+            await SecureStorage.SetAsync("CustomerPassword", customer.Pswd);
             StaticFields.CustomerAddresses = await customerPostHelper.GetCustomerAddresses();
             MessagingCenter.Send(this, "UserLoggedInChanged", 1);
             MessagingCenter.Send(this, _FromUserDetail ? "UserLoggedInChangedOrders" : "UserLoggedInChangedBasket", true);

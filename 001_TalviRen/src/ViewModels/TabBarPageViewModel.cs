@@ -381,7 +381,7 @@ namespace TalviRen.ViewModels
                     else
                     {
                         boxviewAnnoucement = false;
-
+                        frameOffline = false;
                     }
                 }
 
@@ -397,6 +397,7 @@ namespace TalviRen.ViewModels
             frameLoyalty3 = Color.FromHex("dedede");
             frameLoyalty4 = Color.FromHex("dedede");
             frameLoyalty5 = Color.FromHex("dedede");
+            startLoyalty1 = startLoyalty2 = startLoyalty3 = startLoyalty4 = startLoyalty5 = false;
             decimal minAmt= StaticFields.CurrentStoreInfo.LoyaltyMinimumAmount ?? 0;
 
 
@@ -453,6 +454,7 @@ namespace TalviRen.ViewModels
                     {
                         lblDiscount1 = firstOrderDiscount.DiscountPercentage + "% off";
                     }
+                    if (dailyOffers?.Any(x => x.IsFirstUserOfeer == true) == true)
                     TopOfferImages.Add(new offerImage
                     {
 
@@ -461,13 +463,14 @@ namespace TalviRen.ViewModels
 
                 }
 
+                if (dailyOffers?.Any(x => x.DayOfWeek == DateTime.Now.DayOfWeek) == true)
                 TopOfferImages.Add(new offerImage
                 {
 
                     imageItem = ImageSource.FromUri(new Uri(dailyOffers.FirstOrDefault(x => x.DayOfWeek == DateTime.Now.DayOfWeek).imagePath))
                 });
 
-            offerImageToShow = TopOfferImages[0].imageItem;
+            offerImageToShow = TopOfferImages.FirstOrDefault()?.imageItem;
 
 
 

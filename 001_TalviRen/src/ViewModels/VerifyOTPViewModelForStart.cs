@@ -171,7 +171,7 @@ namespace TalviRen.ViewModels
                         Preferences.Set("CustomerId", theUser.ID);
                         Preferences.Set("CustomerEmail", theUser.Email);
                         Preferences.Set("CustomerPhone", theUser.Phone);
-                        Preferences.Set("CustomerPassword", theUser.Pswd);
+                        await SecureStorage.SetAsync("CustomerPassword", theUser.Pswd);
                         NotificationService.CreateExternalUserId(theUser.ID.ToString());
                         if (!string.IsNullOrEmpty(theUser.PostalCode))
                         {
@@ -199,6 +199,7 @@ namespace TalviRen.ViewModels
             }
             catch (Exception ex)
             {
+                ErrorMessage = "Something went wrong, please try again";
             }
             Loading = false;
         }
@@ -250,6 +251,7 @@ namespace TalviRen.ViewModels
                     if (TimeLeft == 0)
                     {
                         OTPEnabled = true;
+                        OtpResendColour = Color.FromHex("a6130c");
                         return false;
                     }
                     else
@@ -262,6 +264,8 @@ namespace TalviRen.ViewModels
             }
             catch (Exception ex)
             {
+                Loading = false;
+                ErrorMessage = "Something went wrong, please try again";
             }
         }
     }

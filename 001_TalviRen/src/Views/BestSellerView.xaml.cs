@@ -27,13 +27,16 @@ namespace TalviRen.Views
             int catId = item.MenuCategoryID;
             // The popup gets the catalog entry, matched by category ID and then item ID.
             var selectedItem = MenuCatHelper.MenuCategories
-                .FirstOrDefault(x => x.ID == catId).MenuItems
+                .FirstOrDefault(x => x.ID == catId)?.MenuItems
                 .FirstOrDefault(x => x.Id == item.Id);
 
             // The BOGO details on the matched catalog entry are overwritten with the bestseller
             // model's values.
-            selectedItem.IsBogo = item.IsBogo;
-            selectedItem.BogoId = item.BogoId;
+            if (selectedItem != null)
+            {
+                selectedItem.IsBogo = item.IsBogo;
+                selectedItem.BogoId = item.BogoId;
+            }
 
             ItemSelectedHandle(selectedItem);
         }

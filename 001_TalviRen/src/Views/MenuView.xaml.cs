@@ -37,7 +37,7 @@ namespace TalviRen.Views
             }
             else
             {
-                source = StaticFields.menuModel;
+                source = StaticFields.menuModel.ToList();
             }
             listMenu.ItemsSource = source;
         }
@@ -94,9 +94,12 @@ namespace TalviRen.Views
             {
                 var menu = source.FirstOrDefault(x => x.Id == Id);
                 var catId = menu.MenuCategoryID;
-                var menuItem = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId).MenuItems.FirstOrDefault(x => x.Id == Id);
-                menuItem.IsBogo = menu.IsBogo;
-                menuItem.BogoId = menu.BogoId;
+                var menuItem = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId)?.MenuItems.FirstOrDefault(x => x.Id == Id);
+                if (menuItem != null)
+                {
+                    menuItem.IsBogo = menu.IsBogo;
+                    menuItem.BogoId = menu.BogoId;
+                }
                 ItemSelectedHandle(menuItem);
             }
         }

@@ -368,6 +368,7 @@ namespace TalviRen.Views
                 return;
             }
             Device.OpenUri(new Uri("tel:" + StaticFields.CurrentStoreInfo.Phone));
+            _tapCount = 0;
         }
 
         private async void SelectOutLetTapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -379,6 +380,7 @@ namespace TalviRen.Views
                 return;
             }
             await Navigation.PushModalAsync(new NavigationPage(new SelectOutLet()));
+            _tapCount = 0;
         }
         private void UpdateStoreInfoOultLetPagePage(SelectCurrentOutletPage sender, int i)
         {
@@ -436,6 +438,7 @@ namespace TalviRen.Views
                 else
                 {
                     boxviewAnnoucement.IsVisible = false;
+                    frameOffline.IsVisible = false;
                 }
             }
         }

@@ -108,7 +108,7 @@ namespace TalviRen.Views
         {
 			var minAmt = StaticFields.CurrentStoreInfo.LoyaltyMinimumAmount ?? 0;
 			var ValidOrders = StaticFields.CurrentCustomer.Orders.Where(x => x.Cancelled == false && x.OrderTotal >= minAmt).Count();
-			if (ValidOrders > 5)
+			if (ValidOrders > 4)
             {
 				ValidOrders %= 5;
             }

@@ -29,9 +29,12 @@ namespace TalviRen.Views
         void itemTapped()
         {
             var catId = item.MenuCategoryID;
-            var items = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId).MenuItems.FirstOrDefault(x => x.Id == item.Id);
-            items.IsBogo = item.IsBogo;
-            items.BogoId = item.BogoId;
+            var items = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId)?.MenuItems.FirstOrDefault(x => x.Id == item.Id);
+            if (items != null)
+            {
+                items.IsBogo = item.IsBogo;
+                items.BogoId = item.BogoId;
+            }
             ItemSelectedHandle(items);
 
 
