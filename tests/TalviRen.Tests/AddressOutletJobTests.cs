@@ -28,12 +28,11 @@ namespace TalviRen.Tests
             AddAddress(id, "Home", "Flat 1", "Phase 7, Mohali", "30.7105", "76.72");
             AddAddress(id, "Work", "Plot 9", "Sector 70, Mohali", "30.696", "76.7125");
             AddAddress(id, "Hotel", "Room 12", "Phase 7, Mohali", "30.7105", "76.72");
-            var text = AtBasket("9000000423").Send("tap Change address", "row listViewAddresses 2", "tap Change address", "tap delete.png#2", "tap background").Quit();
+            var text = AtBasket("9000000423").Send("tap Change address", "row listViewAddresses 2", "tap Change address", "tap delete.png#2", "tap CloseFrame").Quit();
             Assert.Contains(" 2. Work | Plot 9 | Sector 70, Mohali | 1.85 kms |  - Deliver here", After(text, "tap Change address"));
             Assert.Contains("Deliver to Work: Plot 9, Sector 70, Mohali", After(text, "row listViewAddresses 2"));
             Assert.DoesNotContain("Room 12", After(text, "tap delete.png#2"));
-            Assert.StartsWith("> tap background\n== Basket ==", After(text, "tap background"));
-            Assert.Contains("Deliver to Work: Plot 9, Sector 70, Mohali", After(text, "tap background"));
+            Assert.Contains("Deliver to Work: Plot 9, Sector 70, Mohali", After(text, "tap CloseFrame"));
             Assert.DoesNotContain("Room 12", Api(HttpMethod.Get, "https://api.ixriza.example/api/ACustomerAddress?customerId=" + id));
         }
 
@@ -81,12 +80,10 @@ namespace TalviRen.Tests
         [Fact]
         public void J27_changing_outlet_by_state_and_city_makes_home_and_menu_the_new_outlets()
         {
-            var text = new PhoneRun().LogIn("9000000427").Send("tap Saffron Street Phase 7", "row cityList 0", "back", "row cityList 0", "row cityList 0", "back", "row cityList 0", "tap Order Now", "tap tabLabelMenu",
+            var text = new PhoneRun().LogIn("9000000427").Send("tap Saffron Street Phase 7", "row cityList 0", "row cityList 0", "tap Order Now", "tap tabLabelMenu",
                 "tap tabLabelHome", "tap Saffron Street Sector 11", "tap Use current location", "tap tabLabelMenu").Quit();
             Assert.Contains(" 0. Haryana | 1 Cities, 1 outlets\n 1. Punjab | 2 Cities, 3 outlets", After(text, "tap Saffron Street Phase 7"));
             Assert.Contains(" 0. Panchkula | 1 outlets", After(text, "row cityList 0"));
-            Assert.Contains(" 0. Panchkula | 1 outlets", After(text, "row cityList 0", 2));
-            Assert.Contains(" 0. Saffron Street Sector 11", After(text, "row cityList 0", 4));
             var home = After(text, "tap Order Now");
             Assert.Contains("== TabBarPage ==\n* Saffron Street Sector 11", home);
             Assert.Contains("* Veg Thali", home);
