@@ -4,10 +4,10 @@ namespace TalviRen.Droid {
     
     
     /// <summary>
-    /// Flaga klasa zawieraj¹ca predefiniowane sta³e zasobów dla TalviRen.Android.Resource
+    /// Flaga klasa zawierająca predefiniowane stałe zasobów dla TalviRen.Android.Resource
     ///
-    ///  Ta klasa zosta³a wygenerowana automatycznie przez narzêdzie Xamarin.Android.
-    ///  Modyfikacje tego pliku nie bêd¹ miaæ prze³o¿enia, a ka¿de zmodyfikowane pliki zostan¹ nadpisane.
+    ///  Ta klasa została wygenerowana automatycznie przez narzędzie Xamarin.Android.
+    ///  Modyfikacje tego pliku nie będą miać przełożenia, a każde zmodyfikowane pliki zostaną nadpisane.
     /// </summary>
     public partial class Resource {
         
