@@ -41,32 +41,28 @@ namespace TalviRen.Pages
 				tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
 				iconFrame.GestureRecognizers.Add(tapGestureRecognizer);
 
-				var topServiceIconImage = new Image { Aspect = Aspect.AspectFill };
-				topServiceIconImage.SetBinding(Image.SourceProperty, "ImagePath");
-				iconFrame.Content = topServiceIconImage;
+				var categoryImage = new Image { Aspect = Aspect.AspectFill };
+				categoryImage.SetBinding(Image.SourceProperty, "ImagePath");
+				iconFrame.Content = categoryImage;
 				gridCategories.Children.Add(iconFrame);
 
-				var lblServieHeadingLabel = new Label
+				var categoryNameLabel = new Label
 				{
 					Margin = new Thickness(0, -15, 0, 15),
 					TextColor = new Color(0.10196078568696976, 0.12941177189350128, 0.3333333432674408, 1),
 					FontSize = 12,
 					FontFamily = "Inter-Medium"
 				};
-				lblServieHeadingLabel.SetBinding(Label.TextProperty, "Name");
-				Grid.SetRow(lblServieHeadingLabel, 1);
-				gridCategories.Children.Add(lblServieHeadingLabel);
+				categoryNameLabel.SetBinding(Label.TextProperty, "Name");
+				Grid.SetRow(categoryNameLabel, 1);
+				gridCategories.Children.Add(categoryNameLabel);
 				return gridCategories;
 			}
 		}
 
 		private sealed class OutletTemplate
 		{
-			internal object[] parentValues;
 			internal TabBarPage root;
-			public OutletTemplate()
-			{
-			}
 
 			internal object LoadDataTemplate()
 			{
@@ -124,15 +120,6 @@ namespace TalviRen.Pages
 				outletFrame.Content = rowStack;
 				outerStack.Children.Add(outletFrame);
 				return outerStack;
-			}
-		}
-
-		private sealed partial class ItemTemplate
-		{
-			internal object[] parentValues;
-			internal TabBarPage root;
-			public ItemTemplate()
-			{
 			}
 		}
 	}

@@ -48,22 +48,22 @@ namespace TalviRen.Pages
         {
             try
             {
-                int maxposition = 0;
+                int offerImageIndex = 0;
                 Device.StartTimer(TimeSpan.FromSeconds(6), () =>
                 {
                     try
                     {
                         if (viewModel.TopOfferImages.Count == 2)
                         {
-                            if (maxposition == 1)
+                            if (offerImageIndex == 1)
                             {
-                                maxposition = 0;
+                                offerImageIndex = 0;
                             }
                             else
                             {
-                                maxposition = 1;
+                                offerImageIndex = 1;
                             }
-                            viewModel.offerImageToShow = viewModel.TopOfferImages[maxposition].imageItem;
+                            viewModel.offerImageToShow = viewModel.TopOfferImages[offerImageIndex].imageItem;
                         }
 
                         TopVerticalOffers.Position = (TopVerticalOffers.Position + 1) % StaticFields.VoucherCodes.Count;
@@ -184,8 +184,8 @@ namespace TalviRen.Pages
         {
             var item = ((TappedEventArgs)e).Parameter as MenuModel;
             var catId = item.MenuCategoryID;
-            var comnitem = Helper.MenuCatHelper.MenuCategories.Where(x => x.ID == catId).FirstOrDefault().MenuItems.Where(x => x.Id == item.Id).FirstOrDefault();
-            ItemSelectedHandle(comnitem);
+            var menuItem = Helper.MenuCatHelper.MenuCategories.Where(x => x.ID == catId).FirstOrDefault().MenuItems.Where(x => x.Id == item.Id).FirstOrDefault();
+            ItemSelectedHandle(menuItem);
         }
 
         async void ItemSelectedHandle(MenuItem item)
@@ -198,14 +198,13 @@ namespace TalviRen.Pages
             }
             if (item != null)
             {
-                var i = item;
-                if (i.Name == "Large Size Pizza" || i.Name == "Medium Size Pizza")
+                if (item.Name == "Large Size Pizza" || item.Name == "Medium Size Pizza")
                 {
-                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(new TalviRen.MenuPages.BOGOModels(item, i.Name, i.Description, ""), Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom), true);
+                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(new TalviRen.MenuPages.BOGOModels(item, item.Name, item.Description, ""), Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom), true);
                 }
                 else
                 {
-                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(new TalviRen.MenuPages.OptionsModalPageView(item, i.Name, i.Description, ""), Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom), true);
+                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(new TalviRen.MenuPages.OptionsModalPageView(item, item.Name, item.Description, ""), Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom), true);
                 }
 
             }
@@ -239,12 +238,12 @@ namespace TalviRen.Pages
             var Id = System.Convert.ToInt32(((((sender as ViewCell).View as StackLayout).Children[0]) as Label).Text);
             if (Id > 0)
             {
-                var i = StaticFields.menuModel.Where(x => x.Id == Id).FirstOrDefault();
-                var menucat = Helper.MenuCatHelper.MenuCategories.Where(x => x.ID == i.MenuCategoryID).FirstOrDefault();
-                var comnitem = menucat.MenuItems.Where(x => x.Id == Id).FirstOrDefault();
-                comnitem.IsBogo = i.IsBogo;
-                comnitem.BogoId = i.BogoId;
-                ItemSelectedHandle(comnitem);
+                var menuRow = StaticFields.menuModel.Where(x => x.Id == Id).FirstOrDefault();
+                var menucat = Helper.MenuCatHelper.MenuCategories.Where(x => x.ID == menuRow.MenuCategoryID).FirstOrDefault();
+                var menuItem = menucat.MenuItems.Where(x => x.Id == Id).FirstOrDefault();
+                menuItem.IsBogo = menuRow.IsBogo;
+                menuItem.BogoId = menuRow.BogoId;
+                ItemSelectedHandle(menuItem);
             }
         }
         void HomeTapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -415,15 +414,14 @@ namespace TalviRen.Pages
                 scrolll.Padding = new Thickness(0);
             }
             updateDiscountLessText(basketCount);
-            int flyPadding = 0;
             if (frameCheckOut.IsVisible)
             {
-                scrolll.Padding = new Thickness(0, 0, 0, -100 + flyPadding);
+                scrolll.Padding = new Thickness(0, 0, 0, -100);
 
             }
             else
             {
-                scrolll.Padding = new Thickness(0, 0, 0, -160 + flyPadding);
+                scrolll.Padding = new Thickness(0, 0, 0, -160);
             }
             checkActiveOrders();
         }
@@ -476,14 +474,14 @@ namespace TalviRen.Pages
             if (StaticFields.CurrentCustomer != null)
             {
                 var todate = DateTime.Now.Date;
-                var activeOrdersnew = StaticFields.CurrentCustomer.Orders?.OrderByDescending(x => x.ID).FirstOrDefault(x => x.PrinterStatus != "Completed" && x.PrinterStatus != "Cancelled" && x.OrderDate != null);
-                if (activeOrdersnew != null)
+                var latestOpenOrder = StaticFields.CurrentCustomer.Orders?.OrderByDescending(x => x.ID).FirstOrDefault(x => x.PrinterStatus != "Completed" && x.PrinterStatus != "Cancelled" && x.OrderDate != null);
+                if (latestOpenOrder != null)
                 {
-                    if (Convert.ToDateTime(activeOrdersnew.OrderDate).Date == todate)
+                    if (Convert.ToDateTime(latestOpenOrder.OrderDate).Date == todate)
                     {
                         frameActiveOrders.IsVisible = true;
-                        viewModel.MenuCarFrameMargin = viewModel.MenuCarFrameMargin = new Thickness(0, -60, 0, 60);
-                        activeOrder = activeOrdersnew;
+                        viewModel.MenuCarFrameMargin = new Thickness(0, -60, 0, 60);
+                        activeOrder = latestOpenOrder;
                     }
                     else
                     {

@@ -21,11 +21,11 @@ namespace TalviRen.Pages
                 int catId = Convert.ToInt32((((sender as ImageButton).Parent as Grid).Children[0] as Label).Text);
 
                 
-                var itemToHide = StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId);
-                var hideItems = StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId).ItemExpanded;
-                StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId).ItemExpanded= !hideItems;
+                var categoryHeader = StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId);
+                var expanded = StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId).ItemExpanded;
+                StaticFields.menuModel.FirstOrDefault(x => x.Id == 0 && x.MenuCategoryID == catId).ItemExpanded= !expanded;
                
-                if (hideItems == false)
+                if (expanded == false)
                 {
 
                     HiddenModel.AddRange(StaticFields.menuModel.Where(x => x.MenuCategoryID == catId && x.Id > 0));
@@ -34,7 +34,7 @@ namespace TalviRen.Pages
                 else
                 {
                     
-                    int index = StaticFields.menuModel.IndexOf(itemToHide);
+                    int index = StaticFields.menuModel.IndexOf(categoryHeader);
                     StaticFields.menuModel.InsertRange(index + 1, HiddenModel.Where(x => x.MenuCategoryID == catId && x.Id > 0));
                     HiddenModel.RemoveAll(x => x.MenuCategoryID == catId && x.Id > 0);
 
@@ -167,9 +167,9 @@ namespace TalviRen.Pages
             var txtLabel = ((sender as ViewCell).View as StackLayout).Children[0] as Label;
             int Id = Convert.ToInt32(txtLabel.Text);
             
-            var pars = StaticFields.menuModel.FindIndex(x => x.Id == 0 && x.MenuCategoryID == Id);
-            var itm = StaticFields.menuModel.ElementAt(pars);
-            listMenu.ScrollTo(itm, ScrollToPosition.Start, true);
+            var headerIndex = StaticFields.menuModel.FindIndex(x => x.Id == 0 && x.MenuCategoryID == Id);
+            var categoryHeader = StaticFields.menuModel.ElementAt(headerIndex);
+            listMenu.ScrollTo(categoryHeader, ScrollToPosition.Start, true);
 
         }
 

@@ -7,10 +7,10 @@ namespace TalviRen.Pages {
     public partial class TabBarPage : ContentPage {
 
         /// <summary>
-        /// Gives the page's lists their row templates, which the pieces of this page build in code.
+        /// Gives the page's lists their row templates, which the partial files of this page build in code.
         /// </summary>
         void JoinTemplates() {
-            listMenu.ItemTemplate = new DataTemplate(() => new kk { root = this }.LoadDataTemplate());
+            listMenu.ItemTemplate = new DataTemplate(() => new MenuRowTemplate { root = this }.LoadDataTemplate());
             TopVerticalOffers.ItemTemplate = CreateVoucherTemplate();
             listTrending.ItemTemplate = CreateTrendingItemTemplate();
             listTopCategories.ItemTemplate = new DataTemplate(() => new TopCategoryTemplate { root = this }.LoadDataTemplate());
@@ -19,7 +19,7 @@ namespace TalviRen.Pages {
             listMenuBrowse.ItemTemplate = CreateMenuBrowseTemplate();
         }
 
-        private sealed partial class kk {
+        private sealed partial class MenuRowTemplate {
             internal TabBarPage root;
 
             internal object LoadDataTemplate() {

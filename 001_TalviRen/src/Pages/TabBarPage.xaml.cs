@@ -336,7 +336,7 @@ namespace TalviRen.Pages
         {
             if (location != null && StaticFields.DeliveryFees != null)
             {
-                double distance = Location.CalculateDistance((double)StaticFields.CurrentStoreInfo.Lat.Value, (double)StaticFields.CurrentStoreInfo.Long.Value, location.Latitude, location.Longitude, DistanceUnits.Kilometers);
+                double distance = Location.CalculateDistance(StaticFields.CurrentStoreInfo.Lat.Value, StaticFields.CurrentStoreInfo.Long.Value, location.Latitude, location.Longitude, DistanceUnits.Kilometers);
 
                 var eligibleDeliveryFee = StaticFields.DeliveryFees.FirstOrDefault(x => x.DistanceFrom <= distance && x.DistaneTo >= distance);
 

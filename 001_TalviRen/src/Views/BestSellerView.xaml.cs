@@ -54,8 +54,7 @@ namespace TalviRen.Views
 
             if (item != null)
             {
-                var i = item;
-                await Navigation.PushPopupAsync(new TransparentModel(new MenuPages.OptionsModalPageView(i, i.Name, i.Description, "")
+                await Navigation.PushPopupAsync(new TransparentModel(new MenuPages.OptionsModalPageView(item, item.Name, item.Description, "")
                    , Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
             }
 

@@ -88,8 +88,8 @@ namespace TalviRen.Views
                 viewCell.View.BackgroundColor = Color.White;
                 lastCell = viewCell;
             }
-            var stk = ((((sender as ViewCell).View) as StackLayout).Children[0] as Label).Text;
-            int Id = Convert.ToInt32(stk);
+            var idText = ((((sender as ViewCell).View) as StackLayout).Children[0] as Label).Text;
+            int Id = Convert.ToInt32(idText);
             if (Id > 0)
             {
                 var menu = source.FirstOrDefault(x => x.Id == Id);
@@ -119,14 +119,14 @@ namespace TalviRen.Views
                
                 if (item.Name == "Large Size Pizza" || item.Name == "Medium Size Pizza")
                 {
-                    var shareView = new BOGOModels(item, item.Name, item.Description, "");
-                    await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(this.Navigation, new TrialPages.TransparentModel(shareView, Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
+                    var optionsView = new BOGOModels(item, item.Name, item.Description, "");
+                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(optionsView, Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
                 }
                 else
                 {
 
-                    var shareView = new OptionsModalPageView(item, item.Name, item.Description, "");
-                    await Rg.Plugins.Popup.Extensions.NavigationExtension.PushPopupAsync(this.Navigation, new TrialPages.TransparentModel(shareView, Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
+                    var optionsView = new OptionsModalPageView(item, item.Name, item.Description, "");
+                    await Navigation.PushPopupAsync(new TrialPages.TransparentModel(optionsView, Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
                 }
 
             }

@@ -90,14 +90,13 @@ namespace TalviRen.Views
             }
             updateDiscountLessText(BasketTotal);
 
-            int add = 0;
             if (frameCheckOut.IsVisible)
             {
-                scrolll.Padding = new Thickness(0, 0, 0, -100 + add);
+                scrolll.Padding = new Thickness(0, 0, 0, -100);
             }
             else
             {
-                scrolll.Padding = new Thickness(0, 0, 0, -160 + add);
+                scrolll.Padding = new Thickness(0, 0, 0, -160);
             }
             checkActiveOrders();          
         }
@@ -158,7 +157,7 @@ namespace TalviRen.Views
                     if (Convert.ToDateTime(ActiveOrder.OrderDate).Date == Today)
                     {
                         frameActiveOrders.IsVisible = true;
-                        viewModel.MenuCarFrameMargin = viewModel.MenuCarFrameMargin = new Thickness(0, -60, 0, 60);
+                        viewModel.MenuCarFrameMargin = new Thickness(0, -60, 0, 60);
                         activeOrder = ActiveOrder;
                     }
                     else
@@ -278,8 +277,7 @@ namespace TalviRen.Views
             }
             if (item != null)
             {
-                MenuItem param = item;
-                OptionsModalPageView optionsPage = new OptionsModalPageView(param, param.Name, param.Description,"");
+                OptionsModalPageView optionsPage = new OptionsModalPageView(item, item.Name, item.Description,"");
              await Navigation.PushPopupAsync(new TrialPages.TransparentModel(optionsPage, Rg.Plugins.Popup.Enums.MoveAnimationOptions.Bottom));
             }
             _tapCount = 0;
@@ -303,10 +301,10 @@ namespace TalviRen.Views
             BrowseMenuFrameClicked();
             var sl = (sender as ViewCell).View as StackLayout;
             var label = sl.Children[0] as Label;
-            var Id = Convert.ToInt32(label.Text);
+            var categoryId = Convert.ToInt32(label.Text);
 
-            int ID = StaticFields.menuModel.FindIndex(x => x.Id == 0 && x.MenuCategoryID == Id);
-            var viewToScrollModel = StaticFields.menuModel.ElementAt(ID);
+            int headerIndex = StaticFields.menuModel.FindIndex(x => x.Id == 0 && x.MenuCategoryID == categoryId);
+            var viewToScrollModel = StaticFields.menuModel.ElementAt(headerIndex);
             listMenu.ScrollTo(viewToScrollModel, ScrollToPosition.Start, false);
         }
         private void BrowseMenuFrameClicked()

@@ -6,7 +6,7 @@ namespace TalviRen.Views {
 	
 	
 	public partial class TabBarView : ContentView {
-		private sealed partial class cm {
+		private sealed partial class MenuRowTemplate {
 			internal TabBarView root;
 			internal object[] parentValues;
 

@@ -172,13 +172,13 @@ namespace TalviRen.Views
 
 		void AddCategories()
         {
-			int rowCount = 0, jump = 0;
+			int column = 0, row = 0;
 			foreach (var item in StaticFields.topCategories)
 			{
-				if (rowCount == 3)
+				if (column == 3)
 				{
-					rowCount = 0;
-					jump += 2;
+					column = 0;
+					row += 2;
 				}
 				var categoryImage = new Image
 				{
@@ -211,8 +211,8 @@ namespace TalviRen.Views
 					GoToMenuFromCategory(item.CategoryIds);
 				};
 				frame.GestureRecognizers.Add(tapGestureRecog);
-				gridCategories.Children.Add(frame, rowCount, jump);
-				gridCategories.Children.Add(label, rowCount++, jump + 1);
+				gridCategories.Children.Add(frame, column, row);
+				gridCategories.Children.Add(label, column++, row + 1);
 			}
 		}
 

@@ -29,13 +29,13 @@ namespace TalviRen.Views
         void itemTapped()
         {
             var catId = item.MenuCategoryID;
-            var items = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId)?.MenuItems.FirstOrDefault(x => x.Id == item.Id);
-            if (items != null)
+            var selectedItem = MenuCatHelper.MenuCategories.FirstOrDefault(x => x.ID == catId)?.MenuItems.FirstOrDefault(x => x.Id == item.Id);
+            if (selectedItem != null)
             {
-                items.IsBogo = item.IsBogo;
-                items.BogoId = item.BogoId;
+                selectedItem.IsBogo = item.IsBogo;
+                selectedItem.BogoId = item.BogoId;
             }
-            ItemSelectedHandle(items);
+            ItemSelectedHandle(selectedItem);
 
 
         }
@@ -52,8 +52,7 @@ namespace TalviRen.Views
 
             if (item != null)
             {
-                var thisItem = item;
-                TransparentModel modalPage = new TransparentModel(new OptionsModalPageView(thisItem, thisItem.Name, thisItem.Description, ""), MoveAnimationOptions.Bottom);
+                TransparentModel modalPage = new TransparentModel(new OptionsModalPageView(item, item.Name, item.Description, ""), MoveAnimationOptions.Bottom);
                 NavigationPage.SetHasNavigationBar(modalPage, false);
 
                 await Navigation.PushPopupAsync(modalPage, true);
