@@ -47,7 +47,7 @@ namespace TalviRen.ErrorPages
 
             if (customerAddress != null)
             {
-                position = new Position(customerAddress.Latitude, (double)customerAddress.Longitude.Value);
+                position = new Position(customerAddress.Latitude, customerAddress.Longitude.Value);
                 MoveMap(position);
             }
             else
@@ -59,7 +59,7 @@ namespace TalviRen.ErrorPages
                 }
                 else
                 {
-                    position = new Position((double)StaticFields.CurrentStoreInfo.Lat.Value, (double)StaticFields.CurrentStoreInfo.Long.Value);
+                    position = new Position(StaticFields.CurrentStoreInfo.Lat.Value, StaticFields.CurrentStoreInfo.Long.Value);
                     MoveMap(position);
                 }
             }
@@ -123,12 +123,12 @@ namespace TalviRen.ErrorPages
                         try
                         {
                             frameMapMessage.IsVisible = true;
-                            lableMapMessage.IsVisible = true;
+                            imgMapMessageArrow.IsVisible = true;
                             double lat = 0;
-                            double log = 0;
+                            double lng = 0;
                             lat = mapMain.VisibleRegion.Center.Latitude;
-                            log = mapMain.VisibleRegion.Center.Longitude;
-                            address = await locationHelper.GetAddress(new Position(lat, log));
+                            lng = mapMain.VisibleRegion.Center.Longitude;
+                            address = await locationHelper.GetAddress(new Position(lat, lng));
                             stackAddressInfo.IsVisible = true;
                             if (!string.IsNullOrEmpty(address.Address))
                             {
@@ -143,8 +143,8 @@ namespace TalviRen.ErrorPages
                             }
                             btnContinue.IsEnabled = true;
                             StaticFields.Deliverytype = "d";
-                            StaticFields.CustomerLocation = new Xamarin.Essentials.Location(lat, log);
-                            StaticFields.CurrentPostCode = lat.ToString() + "|" + log.ToString();
+                            StaticFields.CustomerLocation = new Xamarin.Essentials.Location(lat, lng);
+                            StaticFields.CurrentPostCode = lat.ToString() + "|" + lng.ToString();
                             StaticFields.CurrentAddress = address;
                             btnContinue.Text = "Enter complete address";
                         }
@@ -171,7 +171,7 @@ namespace TalviRen.ErrorPages
         private void MapMain_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             frameMapMessage.IsVisible = false;
-            lableMapMessage.IsVisible = false;
+            imgMapMessageArrow.IsVisible = false;
             isScrolling = true;
 
         }

@@ -17,12 +17,12 @@ namespace TalviRen.MenuPages
         {
             InitializeComponent();
             _menuItem = menuItem;
-            double TM = 0.0;
-            if (TM == 0.0)
+            double bottomInset = 0.0;
+            if (bottomInset == 0.0)
             {
-                TM = 20;
+                bottomInset = 20;
             }
-            FrameAddToOrder.Padding = new Thickness(20, 10, 20, TM + 5);
+            FrameAddToOrder.Padding = new Thickness(20, 10, 20, bottomInset + 5);
             scroll.Scrolled += Scroll_Scrolled;
             if (string.IsNullOrEmpty(price))
             {
@@ -173,12 +173,12 @@ namespace TalviRen.MenuPages
                 foreach (var topping in item.ExtraItem.MenuToppings)
                 {
                     topping.Selected = 0;
-                    StackLayout stackLayoutPro = new StackLayout
+                    StackLayout toppingRow = new StackLayout
                     {
                         Padding = new Thickness(20, 15),
                         Orientation = StackOrientation.Horizontal
                     };
-                    stackLayoutPro.Children.Add(
+                    toppingRow.Children.Add(
                         new Image()
                         {
                             Source = ImageSource.FromFile("circleGray.png"),
@@ -186,7 +186,7 @@ namespace TalviRen.MenuPages
                             Margin = new Thickness(-5, 0, 5, 0),
                             HeightRequest=10
                         });
-                    stackLayoutPro.Children.Add
+                    toppingRow.Children.Add
                         (new Button()
                         {
                             HorizontalOptions = LayoutOptions.Center,
@@ -202,7 +202,7 @@ namespace TalviRen.MenuPages
                             IsVisible = false,
                             Padding = 0
                         });
-                    stackLayoutPro.Children.Add(new Label()
+                    toppingRow.Children.Add(new Label()
                     {
                         Text = topping.Topping,
                         HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -210,18 +210,18 @@ namespace TalviRen.MenuPages
                         FontFamily = "Inter-ExtraLight"
                     }
                     );
-                    string TModelPrice = topping.ToppingPrice != null ? ("+" + "₹" + ((decimal)topping.ToppingPrice).ToString("F2")) : "";
+                    string toppingPriceText = topping.ToppingPrice != null ? ("+" + "₹" + ((decimal)topping.ToppingPrice).ToString("F2")) : "";
                     if (i == 1 || i == 5)
                     {
-                        TModelPrice = TModelPrice.Replace("+", "");
+                        toppingPriceText = toppingPriceText.Replace("+", "");
                     }
                     if (topping.ToppingPrice == 0.00)
                     {
-                        TModelPrice = "";
+                        toppingPriceText = "";
                     }
-                    stackLayoutPro.Children.Add(new Label()
+                    toppingRow.Children.Add(new Label()
                     {
-                        Text = TModelPrice,
+                        Text = toppingPriceText,
                         HorizontalOptions = LayoutOptions.End,
                         HorizontalTextAlignment = TextAlignment.Start,
                         FontFamily = "Inter-ExtraLight"
@@ -241,10 +241,10 @@ namespace TalviRen.MenuPages
                     };
 
                     DeleteBtn.Clicked += DeleteBtn_ClickedModel;
-                    stackLayoutPro.Children.Add(DeleteBtn);
+                    toppingRow.Children.Add(DeleteBtn);
 
 
-                    stackLayoutPro.Children.Add(new Label()
+                    toppingRow.Children.Add(new Label()
                     {
                         Text = topping.ID.ToString(),
                         HorizontalOptions = LayoutOptions.End,
@@ -253,7 +253,7 @@ namespace TalviRen.MenuPages
                         FontFamily = "Inter-ExtraLight"
                     }
                     );
-                    stackLayoutPro.Children.Add(new Label()
+                    toppingRow.Children.Add(new Label()
                     {
                         Text = item.ItemId.ToString(),
                         HorizontalOptions = LayoutOptions.End,
@@ -262,14 +262,14 @@ namespace TalviRen.MenuPages
                         FontFamily = "Inter-ExtraLight"
                     }
                     );
-                    stackLayoutPro.GestureRecognizers.Add(new TapGestureRecognizer()
+                    toppingRow.GestureRecognizers.Add(new TapGestureRecognizer()
                     {
                         Command = new Command(() =>
                         {
-                            ExtraTapped(topping, stackLayoutPro, nextStack);
+                            ExtraTapped(topping, toppingRow, nextStack);
                         })
                     });
-                    ItemModelStack.Children.Add(stackLayoutPro);
+                    ItemModelStack.Children.Add(toppingRow);
                     ItemModelStack.Children.Add(new BoxView());
                 }
 
@@ -294,7 +294,7 @@ namespace TalviRen.MenuPages
             }
         }
 
-        private async void btnCollectionClicked(object sender, EventArgs e)
+        private async void btnBack_Clicked(object sender, EventArgs e)
         {
             await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync();
         }
@@ -306,13 +306,13 @@ namespace TalviRen.MenuPages
 
         private void DeleteBtn_ClickedModel(object sender, EventArgs e)
         {
-            var i = (((sender as ImageButton).Parent) as StackLayout);
-            var ItemId = Convert.ToInt32((i.Children[5] as Label).Text);
-            var ModelId = Convert.ToInt32((i.Children[6] as Label).Text);
+            var toppingRow = (((sender as ImageButton).Parent) as StackLayout);
+            var toppingId = Convert.ToInt32((toppingRow.Children[5] as Label).Text);
+            var ModelId = Convert.ToInt32((toppingRow.Children[6] as Label).Text);
             double extraTotalPrice = 0.0;
             int extraId = Convert.ToInt32((sender as ImageButton).ClassId);
             var itemModel = Models.FirstOrDefault(x => x.ItemId == ModelId && x.ItemType == "Extra");
-            var extraItem = itemModel.ExtraItem.MenuToppings.FirstOrDefault(x => x.ID == ItemId);
+            var extraItem = itemModel.ExtraItem.MenuToppings.FirstOrDefault(x => x.ID == toppingId);
             extraItem.Selected--;
             var itemsToDisplay = itemModel.ExtraItem.MenuToppings.Where(x => x.Selected > 0);
             if (itemsToDisplay.Count() > 0)
@@ -321,7 +321,7 @@ namespace TalviRen.MenuPages
                 foreach (var extra in itemsToDisplay)
                 {
                     selectedMenu = selectedMenu + extra.Topping + " x " + extra.Selected + " ,";
-                    extraTotalPrice = extraTotalPrice + (double)(extra.ToppingPrice ?? 0) * extra.Selected;
+                    extraTotalPrice = extraTotalPrice + (extra.ToppingPrice ?? 0) * extra.Selected;
                 }
                 itemModel.DisplayName = selectedMenu.Substring(0, selectedMenu.Length - 2);
             }
@@ -372,50 +372,50 @@ namespace TalviRen.MenuPages
 
             if (extraItem.Selected > 0)
             {
-                var selected_btn = (i.Children[1] as Button);
+                var selected_btn = (toppingRow.Children[1] as Button);
                 selected_btn.Text = extraItem.Selected.ToString();
                 selected_btn.IsVisible = true;
-                (i.Children[4] as ImageButton).IsVisible = true;
-                (i.Children[0] as Image).Source = ImageSource.FromFile("GreenDot");
+                (toppingRow.Children[4] as ImageButton).IsVisible = true;
+                (toppingRow.Children[0] as Image).Source = ImageSource.FromFile("GreenDot");
             }
             else
             {
-                var selected_btn = (i.Children[1] as Button);
+                var selected_btn = (toppingRow.Children[1] as Button);
                 selected_btn.Text = "";
                 selected_btn.IsVisible = false;
-                (i.Children[4] as ImageButton).IsVisible = false;
-                (i.Children[3] as Label).FontFamily = "Inter-ExtraLight";
-                (i.Children[2] as Label).FontFamily = "Inter-ExtraLight";
-                (i.Children[0] as Image).Source = ImageSource.FromFile("circleGray");
+                (toppingRow.Children[4] as ImageButton).IsVisible = false;
+                (toppingRow.Children[3] as Label).FontFamily = "Inter-ExtraLight";
+                (toppingRow.Children[2] as Label).FontFamily = "Inter-ExtraLight";
+                (toppingRow.Children[0] as Image).Source = ImageSource.FromFile("circleGray");
             }
-            var stack = (((i.Parent) as StackLayout).Children[0] as StackLayout);
-            var titleLabel = ((stack.Children[0] as StackLayout).Children[1] as Label);
+            var stack = (((toppingRow.Parent) as StackLayout).Children[0] as StackLayout);
+            var extrasPriceLabel = ((stack.Children[0] as StackLayout).Children[1] as Label);
             if (extraTotalPrice > 0)
             {
-                titleLabel.Text = "+" + "₹" + extraTotalPrice.ToString("F2");
-                titleLabel.IsVisible = true;
+                extrasPriceLabel.Text = "+" + "₹" + extraTotalPrice.ToString("F2");
+                extrasPriceLabel.IsVisible = true;
             }
             else
             {
-                titleLabel.Text = "";
-                titleLabel.IsVisible = false;
+                extrasPriceLabel.Text = "";
+                extrasPriceLabel.IsVisible = false;
             }
             if (itemModel.MinQty > 0)
             {
                 if (!itemModel.ExtraItem.MenuToppings.Any(x => x.Selected > 0))
                 {
-                    ((((i.Parent) as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout).Children[2].IsVisible = false;
+                    ((((toppingRow.Parent) as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout).Children[2].IsVisible = false;
                 }
             }
             UpdateBottomBar(true);
         }
 
-        async void ExtraTapped(MenuTopping e, StackLayout stack, StackLayout nextStack = null)
+        async void ExtraTapped(MenuTopping topping, StackLayout stack, StackLayout nextStack = null)
         {
             double extraTotalPrice = 0.0;
 
-            var itemModel = Models.FirstOrDefault(x => x.ItemId == e.MenuToppingsGroupID && x.ItemType == "Extra");
-            var extraItem = itemModel.ExtraItem.MenuToppings.FirstOrDefault(x => x.ID == e.ID);
+            var itemModel = Models.FirstOrDefault(x => x.ItemId == topping.MenuToppingsGroupID && x.ItemType == "Extra");
+            var extraItem = itemModel.ExtraItem.MenuToppings.FirstOrDefault(x => x.ID == topping.ID);
 
             if (extraItem.Selected == itemModel.MaxSelectionPerItem)
             {
@@ -443,7 +443,7 @@ namespace TalviRen.MenuPages
                 string selectedMenu = "Extras :";
                 foreach (var extra in itemsToDisplay)
                 {
-                    extraTotalPrice = extraTotalPrice + (double)(extra.ToppingPrice ?? 0) * extra.Selected;
+                    extraTotalPrice = extraTotalPrice + (extra.ToppingPrice ?? 0) * extra.Selected;
                     selectedMenu = selectedMenu + extra.Topping + " x " + extra.Selected + ",";
                 }
                 itemModel.DisplayName = selectedMenu.Substring(0, selectedMenu.Length - 1);
@@ -459,37 +459,37 @@ namespace TalviRen.MenuPages
             {
                 if (SecondPizzaSelected == null)
                 {
-                    Price = Price + (decimal)(e.ToppingPrice ?? 0);
+                    Price = Price + (decimal)(topping.ToppingPrice ?? 0);
                 }
                 else
                 {
-                    if (e.ToppingPrice > SecondPizzaSelected.ToppingPrice)
+                    if (topping.ToppingPrice > SecondPizzaSelected.ToppingPrice)
                     {
                         Price = Price - (decimal)(SecondPizzaSelected.ToppingPrice ?? 0);
-                        Price = Price + (decimal)(e.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(topping.ToppingPrice ?? 0);
                     }
                 }
-                FirstPizzaSelected = e;
+                FirstPizzaSelected = topping;
             }
             else if (index == 4)
             {
                 if (FirstPizzaSelected == null)
                 {
-                    Price = Price + (decimal)(e.ToppingPrice ?? 0);
+                    Price = Price + (decimal)(topping.ToppingPrice ?? 0);
                 }
                 else
                 {
-                    if (e.ToppingPrice > FirstPizzaSelected.ToppingPrice)
+                    if (topping.ToppingPrice > FirstPizzaSelected.ToppingPrice)
                     {
                         Price = Price - (decimal)(FirstPizzaSelected.ToppingPrice ?? 0);
-                        Price = Price + (decimal)(e.ToppingPrice ?? 0);
+                        Price = Price + (decimal)(topping.ToppingPrice ?? 0);
                     }
                 }
-                SecondPizzaSelected = e;
+                SecondPizzaSelected = topping;
             }
             else
             {
-                Price = Price + (decimal)(e.ToppingPrice ?? 0);
+                Price = Price + (decimal)(topping.ToppingPrice ?? 0);
             }
 
             if (extraItem.Selected > 0)
@@ -508,27 +508,27 @@ namespace TalviRen.MenuPages
             {
                 if (itemModel.MinQty > 0)
                 {
-                    var missedStack = ((((stack.Parent as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout));
-                    var missedImage = (missedStack.Children[2] as Image);
-                    (missedStack.Children[3] as Image).IsVisible = false;
-                    (missedStack.Children[0] as Label).TextColor = Color.FromHex("2E3032");
-                    missedImage.IsVisible = true;
+                    var labelStack = ((((stack.Parent as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout));
+                    var checkImage = (labelStack.Children[2] as Image);
+                    (labelStack.Children[3] as Image).IsVisible = false;
+                    (labelStack.Children[0] as Label).TextColor = Color.FromHex("2E3032");
+                    checkImage.IsVisible = true;
                 }
             }
 
             if(extraItem.Selected== itemModel.MaxQty && nextStack!=null)
             await scroll.ScrollToAsync(nextStack, ScrollToPosition.Start, true);
 
-            var titleLabel = ((((stack.Parent as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout).Children[1] as Label);
+            var extrasPriceLabel = ((((stack.Parent as StackLayout).Children[0] as StackLayout).Children[0] as StackLayout).Children[1] as Label);
             if (extraTotalPrice > 0)
             {
-                titleLabel.Text = "+" + "₹" + extraTotalPrice.ToString("F2");
-                titleLabel.IsVisible = true;
+                extrasPriceLabel.Text = "+" + "₹" + extraTotalPrice.ToString("F2");
+                extrasPriceLabel.IsVisible = true;
             }
             else
             {
-                titleLabel.Text = "";
-                titleLabel.IsVisible = false;
+                extrasPriceLabel.Text = "";
+                extrasPriceLabel.IsVisible = false;
             }
             UpdateBottomBar(true);
         }
@@ -602,44 +602,44 @@ namespace TalviRen.MenuPages
                 var index = Models.IndexOf(item);
                 foreach (var extra in item.ExtraItem.MenuToppings.Where(x => x.Selected > 0))
                 {
-                    decimal? Price = new decimal();
+                    decimal? extraPrice = new decimal();
 
                     if (index == 0)
                     {
                         if (extra.ToppingPrice >= SecondPizzaSelected.ToppingPrice)
                         {
-                            Price = (decimal?)extra.ToppingPrice;
+                            extraPrice = (decimal?)extra.ToppingPrice;
                         }
                     }
                     else if (index == 4)
                     {
                         if (extra.ToppingPrice > FirstPizzaSelected.ToppingPrice)
                         {
-                            Price = (decimal?)extra.ToppingPrice;
+                            extraPrice = (decimal?)extra.ToppingPrice;
                         }
                     }
                     else
                     {
-                        Price = (decimal?)extra.ToppingPrice * (decimal)extra.Selected;
+                        extraPrice = (decimal?)extra.ToppingPrice * (decimal)extra.Selected;
                     }
 
-                    var extra_ = new OrderModelExtra()
+                    var orderExtra = new OrderModelExtra()
                     {
                         DisplayOrder = 0,
                         ExtraId = extra.ID,
                         Id = 0,
                         ItemName = extra.Topping,
                         OrderModelId = 0,
-                        Price = Price * orderItem.Qta,
+                        Price = extraPrice * orderItem.Qta,
                         Qty = extra.Selected.ToString()
                     };
                     if (extra.Selected > 1)
-                        orderItem.OrderText = orderItem.OrderText + extra_.Qty + " x " + extra_.ItemName + ", ";
+                        orderItem.OrderText = orderItem.OrderText + orderExtra.Qty + " x " + orderExtra.ItemName + ", ";
                     else
-                        orderItem.OrderText = orderItem.OrderText + extra_.ItemName + ", ";
-                    orderModel.OrderModelExtras.Add(extra_);
-                    orderModel.Price = orderModel.Price + extra_.Price;
-                    orderItem.Price = orderItem.Price + Price;
+                        orderItem.OrderText = orderItem.OrderText + orderExtra.ItemName + ", ";
+                    orderModel.OrderModelExtras.Add(orderExtra);
+                    orderModel.Price = orderModel.Price + orderExtra.Price;
+                    orderItem.Price = orderItem.Price + extraPrice;
                 }
                 orderItem.Total = orderItem.Total + orderModel.Price;
                 orderItem.OrderModels.Add(orderModel);
@@ -683,59 +683,59 @@ namespace TalviRen.MenuPages
         private void MissedItem_Clicked(object sender, EventArgs e)
         {
             var isScrollUsed = false;
-            foreach (var v in stackOptions.Children)
+            foreach (var groupStack in stackOptions.Children)
             {
-                if (typeof(StackLayout) == v.GetType())
+                if (typeof(StackLayout) == groupStack.GetType())
                 {
-                    var v1 = (v as StackLayout).Children[0];
-                    if (typeof(StackLayout) == v1.GetType())
+                    var headerStack = (groupStack as StackLayout).Children[0];
+                    if (typeof(StackLayout) == headerStack.GetType())
                     {
-                        var count = (v1 as StackLayout).Children.Count;
+                        var count = (headerStack as StackLayout).Children.Count;
                         if (count >= 3)
                         {
-                            var v2 = (v1 as StackLayout).Children[count - 2];
-                            if (typeof(Image) == v2.GetType())
+                            var checkImage = (headerStack as StackLayout).Children[count - 2];
+                            if (typeof(Image) == checkImage.GetType())
                             {
-                                if (v2.IsVisible == false)
+                                if (checkImage.IsVisible == false)
                                 {
-                                    ((v1 as StackLayout).Children[count - 1] as Image).IsVisible = true;
-                                    ((v1 as StackLayout).Children[0] as Label).TextColor = Color.FromHex("E65051");
+                                    ((headerStack as StackLayout).Children[count - 1] as Image).IsVisible = true;
+                                    ((headerStack as StackLayout).Children[0] as Label).TextColor = Color.FromHex("E65051");
                                     if (isScrollUsed == false)
                                     {
-                                        scroll.ScrollToAsync(v1, ScrollToPosition.Start, true);
+                                        scroll.ScrollToAsync(headerStack, ScrollToPosition.Start, true);
                                         isScrollUsed = true;
                                     }
                                 }
                                 else
                                 {
-                                    ((v1 as StackLayout).Children[count - 1] as Image).IsVisible = false;
+                                    ((headerStack as StackLayout).Children[count - 1] as Image).IsVisible = false;
                                 }
                             }
                         }
                         else
                         {
-                            var v3 = (v1 as StackLayout).Children[0];
-                            if (typeof(StackLayout) == v3.GetType())
+                            var labelStack = (headerStack as StackLayout).Children[0];
+                            if (typeof(StackLayout) == labelStack.GetType())
                             {
-                                count = (v3 as StackLayout).Children.Count;
+                                count = (labelStack as StackLayout).Children.Count;
                                 if (count >= 4)
                                 {
-                                    var v2 = (v3 as StackLayout).Children[count - 2];
-                                    if (typeof(Image) == v2.GetType())
+                                    var checkImage = (labelStack as StackLayout).Children[count - 2];
+                                    if (typeof(Image) == checkImage.GetType())
                                     {
-                                        if (v2.IsVisible == false)
+                                        if (checkImage.IsVisible == false)
                                         {
-                                            ((v3 as StackLayout).Children[count - 1] as Image).IsVisible = true;
-                                            ((v3 as StackLayout).Children[0] as Label).TextColor = Color.FromHex("E65051");
+                                            ((labelStack as StackLayout).Children[count - 1] as Image).IsVisible = true;
+                                            ((labelStack as StackLayout).Children[0] as Label).TextColor = Color.FromHex("E65051");
                                             if (isScrollUsed == false)
                                             {
-                                                scroll.ScrollToAsync(v3, ScrollToPosition.Start, true);
+                                                scroll.ScrollToAsync(labelStack, ScrollToPosition.Start, true);
                                                 isScrollUsed = true;
                                             }
                                         }
                                         else
                                         {
-                                            ((v3 as StackLayout).Children[count - 1] as Image).IsVisible = false;
+                                            ((labelStack as StackLayout).Children[count - 1] as Image).IsVisible = false;
                                         }
                                     }
                                 }

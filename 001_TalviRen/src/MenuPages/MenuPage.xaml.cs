@@ -31,9 +31,9 @@ namespace TalviRen.MenuPages
 
             if(MyCart.HomeCount > 0)
             {
-                NotificationPopPage obj = new NotificationPopPage(MyCart.notificationListGlobal[MyCart.HomeCount-1].Title, MyCart.notificationListGlobal[MyCart.HomeCount-1].SubTitle);
+                NotificationPopPage notificationPopup = new NotificationPopPage(MyCart.notificationListGlobal[MyCart.HomeCount-1].Title, MyCart.notificationListGlobal[MyCart.HomeCount-1].SubTitle);
                 MyCart.HomeCount--;
-                Navigation.PushPopupAsync(obj);
+                Navigation.PushPopupAsync(notificationPopup);
             }
 
             btnGotoTableOrdering.IsVisible = false;
@@ -324,7 +324,7 @@ namespace TalviRen.MenuPages
                 },
             };
 
-            Frame labelSpicyStatus = new Frame 
+            Frame spicyFrame = new Frame 
             {
                 Padding = new Thickness(8,0),
                 WidthRequest = 50,
@@ -340,12 +340,12 @@ namespace TalviRen.MenuPages
                     VerticalTextAlignment = TextAlignment.Center,
                 },
             };
-            labelSpicyStatus.SetBinding(VisualElement.IsVisibleProperty, new Binding("Spicyness", converter: FindConverter("CountToVisibilityConverter")));
+            spicyFrame.SetBinding(VisualElement.IsVisibleProperty, new Binding("Spicyness", converter: FindConverter("CountToVisibilityConverter")));
 
             StackLayout seasonalAndSpicyLayout = new StackLayout() {
                 Children = {
                     seasonalFrame,
-                    labelSpicyStatus,
+                    spicyFrame,
                 },
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(0),

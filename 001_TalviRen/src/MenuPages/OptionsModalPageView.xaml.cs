@@ -21,7 +21,7 @@ namespace TalviRen.MenuPages
         List<MenuItemModel> Models;
         OrderHelper orderHelper = new OrderHelper();
         int quantity = 1;
-        Dictionary<MenuTopping, Label> counts = new Dictionary<MenuTopping, Label>();
+        Dictionary<MenuTopping, Label> countLabels = new Dictionary<MenuTopping, Label>();
 
         public OptionsModalPageView(MenuItem menuItem, string Name, string Desc, string price = "")
         {
@@ -62,20 +62,20 @@ namespace TalviRen.MenuPages
             foreach (var topping in group.ExtraItem.MenuToppings)
             {
                 topping.Selected = 0;
-                var count = new Label { TextColor = Color.FromHex("006824"), FontFamily = "Inter-Bold", IsVisible = false };
+                var countLabel = new Label { TextColor = Color.FromHex("006824"), FontFamily = "Inter-Bold", IsVisible = false };
                 var row = new StackLayout
                 {
                     Padding = new Thickness(20, 15),
                     Orientation = StackOrientation.Horizontal,
                     Children =
                     {
-                        count,
+                        countLabel,
                         new Label { Text = topping.Topping, HorizontalOptions = LayoutOptions.StartAndExpand },
                         new Label { Text = topping.ToppingPrice > 0 ? "+₹" + ((decimal)topping.ToppingPrice).ToString("F2") : "", HorizontalOptions = LayoutOptions.End }
                     }
                 };
                 row.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => ToppingTapped(group, topping)) });
-                counts[topping] = count;
+                countLabels[topping] = countLabel;
                 stackOptions.Children.Add(row);
             }
         }
@@ -107,8 +107,8 @@ namespace TalviRen.MenuPages
             }
             foreach (var each in group.ExtraItem.MenuToppings)
             {
-                counts[each].Text = group.ItemType == "Option" ? "✓" : each.Selected + " x";
-                counts[each].IsVisible = each.Selected > 0;
+                countLabels[each].Text = group.ItemType == "Option" ? "✓" : each.Selected + " x";
+                countLabels[each].IsVisible = each.Selected > 0;
             }
             UpdatePrice();
         }

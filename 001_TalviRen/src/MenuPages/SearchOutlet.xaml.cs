@@ -32,10 +32,10 @@ namespace TalviRen.MenuPages
         private async void Button_Clicked(object sender, EventArgs e)
         {
             int storeId = Convert.ToInt32((sender as Button).CommandParameter);
-            var Store = await storeInfoHelper.GetStoreInfo(storeId);
-            Location location = new Location((double)Store.Lat, (double)Store.Long);
+            var storeInfo = await storeInfoHelper.GetStoreInfo(storeId);
+            Location location = new Location((double)storeInfo.Lat, (double)storeInfo.Long);
 
-            MapLaunchOptions options = new MapLaunchOptions { Name = Store.BusinessName };
+            MapLaunchOptions options = new MapLaunchOptions { Name = storeInfo.BusinessName };
 
             await Map.OpenAsync(location, options);
         }
@@ -87,9 +87,9 @@ namespace TalviRen.MenuPages
             }
 
             string search = e.NewTextValue.ToLower();
-            var filtercity = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) && !string.IsNullOrEmpty(x.State) && !string.IsNullOrEmpty(x.Place));
-            filtercity = filtercity.Where(p => p.Place.ToLower().Contains(search) || p.City.ToLower().Contains(search) || p.State.ToLower().Contains(search) || p.BusinessName.ToLower().Contains(search));
-            cityList.ItemsSource = filtercity;
+            var filteredOutlets = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) && !string.IsNullOrEmpty(x.State) && !string.IsNullOrEmpty(x.Place));
+            filteredOutlets = filteredOutlets.Where(p => p.Place.ToLower().Contains(search) || p.City.ToLower().Contains(search) || p.State.ToLower().Contains(search) || p.BusinessName.ToLower().Contains(search));
+            cityList.ItemsSource = filteredOutlets;
         }
     }
 }

@@ -27,8 +27,8 @@ namespace TalviRen.MenuPages
             {
                 StaticFields.AllOutlets =await storeInfoHelper.GetMultiStores(28);
             }
-            var allOutlets = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) &&!string.IsNullOrEmpty(x.State)&& x.City == _cityName).OrderBy(x => x.Place);
-            cityList.ItemsSource = allOutlets;
+            var cityOutlets = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) &&!string.IsNullOrEmpty(x.State)&& x.City == _cityName).OrderBy(x => x.Place);
+            cityList.ItemsSource = cityOutlets;
             base.OnAppearing();
         }
         

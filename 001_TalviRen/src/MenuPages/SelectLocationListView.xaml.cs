@@ -52,7 +52,6 @@ namespace TalviRen.MenuPages
                 await locationHelper.GetLocation();
                 if (StaticFields.CustomerLocation != null)
                 {
-                    var position = new Position(StaticFields.CustomerLocation.Latitude, StaticFields.CustomerLocation.Longitude);
                     MessagingCenter.Send(this, "LocationSelected", 0);
                     await PopupNavigation.PopAsync(true);
                 }
@@ -89,8 +88,8 @@ namespace TalviRen.MenuPages
                 _tapCount = 0;
                 return;
             }
-            var x = e.Item as GooglePlaceAutoCompletePrediction;
-            var place = await googleMapsApi.GetPlaceDetails(x.PlaceId);
+            var prediction = e.Item as GooglePlaceAutoCompletePrediction;
+            var place = await googleMapsApi.GetPlaceDetails(prediction.PlaceId);
 
             StaticFields.CustomerLocation = new Location(place.Latitude, place.Longitude);
             MessagingCenter.Send(this, "LocationSelected", 0);

@@ -26,13 +26,13 @@ namespace TalviRen.MenuPages
             {
                 StaticFields.AllOutlets = await storeInfoHelper.GetMultiStores(28); 
             }
-            foreach (var i in StaticFields.AllOutlets.Where(x=>!string.IsNullOrEmpty(x.City)&&!string.IsNullOrEmpty(x.State)).OrderBy(x=>x.State).GroupBy(x=>x.State))        
+            foreach (var stateGroup in StaticFields.AllOutlets.Where(x=>!string.IsNullOrEmpty(x.City)&&!string.IsNullOrEmpty(x.State)).OrderBy(x=>x.State).GroupBy(x=>x.State))        
             {   
-                var s = new StateListData() { StateName = i.First().State};
-                int c=i.GroupBy(x => x.City).Count();
-                int y= i.Count();
-                s.DetailText = $"{c} Cities, {y} outlets";
-                stateList.Add(s);
+                var stateItem = new StateListData() { StateName = stateGroup.First().State};
+                int cityCount=stateGroup.GroupBy(x => x.City).Count();
+                int outletCount= stateGroup.Count();
+                stateItem.DetailText = $"{cityCount} Cities, {outletCount} outlets";
+                stateList.Add(stateItem);
             }            
             this.cityList.ItemsSource = stateList;
             
@@ -47,8 +47,8 @@ namespace TalviRen.MenuPages
                 Loader.IsVisible = true;
                 MainStack.IsVisible = false;
                 await locationHelper.GetLocation();
-                var spinner = new MainLoadingHelper();          
-                   await spinner.UpdateAllMenu(true);                
+                var mainLoadingHelper = new MainLoadingHelper();          
+                   await mainLoadingHelper.UpdateAllMenu(true);                
              
                 await Navigation.PopModalAsync();
                 MessagingCenter.Send(this, "OutletChanged", 1);

@@ -51,7 +51,7 @@ namespace TalviRen.MenuPages
 
 		protected override async void OnAppearing()
 		{
-			var stateList = new List<CityListData>();
+			var cityItems = new List<CityListData>();
 
 			// Outlets are fetched only when the shared cache is null or empty, so later visits
 			// reuse it; an empty result is fetched again next time.
@@ -63,16 +63,16 @@ namespace TalviRen.MenuPages
 			// outlets give "3 outlets".
 			var citiesGrouped = StaticFields.AllOutlets.Where(x => !string.IsNullOrEmpty(x.City) && !string.IsNullOrEmpty(x.State) && x.State == _stateName).OrderBy(x => x.City).GroupBy(x => x.City, x => x.City);
 
-			foreach (var i in citiesGrouped)
+			foreach (var cityGroup in citiesGrouped)
 			{
-				var stateSingle = new CityListData { CityName = i.First() };
-				var outletsCount = i.Count();
-				stateSingle.DetailText = $"{outletsCount} outlets";
+				var cityItem = new CityListData { CityName = cityGroup.First() };
+				var outletsCount = cityGroup.Count();
+				cityItem.DetailText = $"{outletsCount} outlets";
 
-				stateList.Add(stateSingle);
+				cityItems.Add(cityItem);
 			}
 
-			cityList.ItemsSource = stateList;
+			cityList.ItemsSource = cityItems;
 
 			base.OnAppearing();
 		}
