@@ -59,8 +59,8 @@ namespace TalviRen.Tests
         public void J25_car_details_need_all_fields_and_are_saved()
         {
             int id = Customer("9000000425");
-            var text = AtBasket("9000000425").Send("tap In car", "type entryAddress PB65 1234", "type entryAddress1 Swift", "tap Save car",
-                "type entryAddress2 Red", "tap Save car").Quit();
+            var text = AtBasket("9000000425").Send("tap In car", "type entryCarNumber PB65 1234", "type entryCarModel Swift", "tap Save car",
+                "type entryCarColour Red", "tap Save car").Quit();
             Assert.Contains("Please enter your car colour", After(text, "tap Save car"));
             Assert.Contains("Car PB65 1234, Swift, Red", After(text, "tap Save car", 2));
             Assert.Contains("\"AddressType\":\"Car\",\"Floor\":\"PB65 1234\"", Api(HttpMethod.Get, "https://api.ixriza.example/api/ACustomerAddress?customerId=" + id));

@@ -18,8 +18,8 @@ namespace TalviRen.Tests
                 + "\"CompleteAddress\":\"Phase 7, Mohali\",\"Latitude\":30.7105,\"Longitude\":76.72,\"IsDefault\":true}");
             var text = new PhoneRun().LogIn("9000000318").Send("tap tabLabelMenu", "row listMenu 13", "tap Add to order", "row listMenu 1", "tap Add to order",
                 "tap frameCheckOut", "row listBasket 0", "tap Add one more", "type entryVoucher NOPE", "tap Apply", "type entryVoucher FLAT50", "tap Apply",
-                "row listBasket 1", "tap Remove item", "tap Proceed to pay", "tap Pickup", "tap In car", "type entryAddress PB65 1234",
-                "type entryAddress1 Swift", "type entryAddress2 Red", "tap Save car", "tap Delivery", "tap In car", "tap Proceed to pay", "back", "back").Quit();
+                "row listBasket 1", "tap Remove item", "tap Proceed to pay", "tap Pickup", "tap In car", "type entryCarNumber PB65 1234",
+                "type entryCarModel Swift", "type entryCarColour Red", "tap Save car", "tap Delivery", "tap In car", "tap Proceed to pay", "back", "back").Quit();
             var basket = After(text, "tap frameCheckOut");
             Assert.Contains(" 0. 1 x | Masala Chaas | ₹59.00\n 1. 1 x | Paneer Tikka | ₹249.00", basket);
             Assert.Contains("Deliver to Home: Flat 2, Phase 7, Mohali", basket);

@@ -83,7 +83,7 @@ namespace TalviRen.Tests
         public void LoginOptionView_leads_LoginPage_to_the_email_login()
         {
             var screen = Open(() => new NavigationPage(new LoginPage(true)));
-            Assert.Contains("Continue with Email", screen.Execute("tap FrameFacebook"));
+            Assert.Contains("Continue with Email", screen.Execute("tap FrameEmail"));
             Assert.Contains("== Continue with Email ==", screen.Execute("tap btnSubmit"));
             screen.Execute("type entryEmail asha@example.in");
             screen.Execute("type entryPassword wrong");

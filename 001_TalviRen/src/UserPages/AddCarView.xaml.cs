@@ -22,9 +22,9 @@ namespace TalviRen.UserPages
             _customerAddress = StaticFields.CustomerAddresses.FirstOrDefault(x => x.AddressType == "Car");
             if (_customerAddress != null)
             {
-                entryAddress.Text = _customerAddress.Floor;
-                entryAddress1.Text = _customerAddress.CompleteAddress;
-                entryAddress2.Text = _customerAddress.Landmark;
+                entryCarNumber.Text = _customerAddress.Floor;
+                entryCarModel.Text = _customerAddress.CompleteAddress;
+                entryCarColour.Text = _customerAddress.Landmark;
             }
             CloseFrame.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => {
                 closePopup(); }) });
@@ -37,26 +37,26 @@ namespace TalviRen.UserPages
 
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            if (string.IsNullOrEmpty(entryAddress.Text))
+            if (string.IsNullOrEmpty(entryCarNumber.Text))
             {
                 lblError.Text = "Please enter your car registration number";
                 lblError.IsVisible = true;
-                entryAddress.Focus();
+                entryCarNumber.Focus();
                 return;
             }
 
-            if (string.IsNullOrEmpty(entryAddress1.Text))
+            if (string.IsNullOrEmpty(entryCarModel.Text))
             {
                 lblError.Text = "Please enter your car model or make";
                 lblError.IsVisible = true;
-                entryAddress1.Focus();
+                entryCarModel.Focus();
                 return;
             }
-            if (string.IsNullOrEmpty(entryAddress2.Text))
+            if (string.IsNullOrEmpty(entryCarColour.Text))
             {
                 lblError.Text = "Please enter your car colour";
                 lblError.IsVisible = true;
-                entryAddress2.Focus();
+                entryCarColour.Focus();
                 return;
             }
             StaticFields.CustomerAddressSelected = new CustomerAddress
@@ -64,9 +64,9 @@ namespace TalviRen.UserPages
                 IsDefault = false,
                 CustomerId = StaticFields.CurrentCustomer.ID,
                 AddressType = "Car",
-                CompleteAddress = entryAddress1.Text,
-                Floor = entryAddress.Text,
-                Landmark = entryAddress2.Text,
+                CompleteAddress = entryCarModel.Text,
+                Floor = entryCarNumber.Text,
+                Landmark = entryCarColour.Text,
                 Latitude = (double)StaticFields.CurrentStoreInfo.Lat,
                 Longitude = StaticFields.CurrentStoreInfo.Long,
                 Distance = 0

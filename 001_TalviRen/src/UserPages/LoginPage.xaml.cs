@@ -33,7 +33,7 @@ namespace TalviRen.UserPages
             }
             lblStoreName.Text = StaticFields.StoreName;
             lblStoreDetail.Text = StaticFields.WelcomeAddress;
-            FrameFacebook.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => EmailLogin()) });
+            FrameEmail.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => EmailLogin()) });
             frameSkip.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(async () => await Skip()) });
             lblCookies.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => PushAction(new PaymentWebView(@"https://www.ixriza.example/privacypolicy/"))) });
             lblPrivacy.GestureRecognizers.Add(new TapGestureRecognizer() { Command = new Command(() => PushAction(new PaymentWebView(@"https://www.ixriza.example/privacypolicy/"))) });
