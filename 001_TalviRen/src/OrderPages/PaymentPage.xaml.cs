@@ -179,10 +179,10 @@ namespace TalviRen.OrderPages
                     {
                         menuItem.OrderItems = new ObservableCollection<OrderItem>();
                         StaticFields.menuModel.FirstOrDefault(x => x.Id == menuItem.Id).OrderItems = new ObservableCollection<OrderItem>();
-                        foreach (var property in StaticFields.menuModel.Where(x => x.Id == menuItem.Id))
+                        foreach (var menuEntry in StaticFields.menuModel.Where(x => x.Id == menuItem.Id))
                         {
-                            property.OrderItems = new ObservableCollection<OrderItem>();
-                            property.OrderItemsCount = 0;
+                            menuEntry.OrderItems = new ObservableCollection<OrderItem>();
+                            menuEntry.OrderItemsCount = 0;
                         }
                     }
 
@@ -232,7 +232,7 @@ namespace TalviRen.OrderPages
                 {
                     var OrderId = StaticFields.CurrentOrder.ID;
                     // Update the order status
-                    var update = await OrderPostHelper.UpdatedOrder(OrderId, "SentToPrinter", value.id);
+                    await OrderPostHelper.UpdatedOrder(OrderId, "SentToPrinter", value.id);
                     StaticFields.CurrentOrder.ID =  OrderId;
                     StaticFields.CurrentOrder.PaymentType = "Card";
                     await Navigation.PushAsync(new OrderDetailPage(StaticFields.CurrentOrder, true));
@@ -246,10 +246,10 @@ namespace TalviRen.OrderPages
                         foreach (var menuItem in menuCategory.MenuItems.Where(x => x.OrderItems.Count() > 0))
                         {
                             menuItem.OrderItems = new ObservableCollection<OrderItem>();
-                            foreach (var property in StaticFields.menuModel.Where(x => x.Id == menuItem.Id))
+                            foreach (var menuEntry in StaticFields.menuModel.Where(x => x.Id == menuItem.Id))
                             {
-                                property.OrderItems = new ObservableCollection<OrderItem>();
-                                property.OrderItemsCount = 0;
+                                menuEntry.OrderItems = new ObservableCollection<OrderItem>();
+                                menuEntry.OrderItemsCount = 0;
                             }
                         }
 

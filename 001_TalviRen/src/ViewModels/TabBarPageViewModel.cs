@@ -522,8 +522,8 @@ namespace TalviRen.ViewModels
         {
             try
             {
-                var ebhd = StaticFields.menuModel.Where(x => x.IsSeasonal == true && x.IsAItem == true).OrderBy(x => x.Id);
-                TrendingItems = new ObservableCollection<MenuModel>(ebhd);
+                var seasonalItems = StaticFields.menuModel.Where(x => x.IsSeasonal == true && x.IsAItem == true).OrderBy(x => x.Id);
+                TrendingItems = new ObservableCollection<MenuModel>(seasonalItems);
 
             }
 

@@ -96,13 +96,13 @@ namespace TalviRen.ViewModels
             {
                 MessagingCenter.Subscribe<string>(this, "ReceivedOTP", (message) =>
                 {
-                    var array = message.Replace("<#>", "").Split();
+                    var words = message.Replace("<#>", "").Split();
 
-                    foreach (string z in array.ToList())
+                    foreach (string word in words.ToList())
                     {
-                        if (int.TryParse(z, out int i))
+                        if (int.TryParse(word, out int i))
                         {
-                            Password = z;
+                            Password = word;
                             //A barebone implementation of making sure this runs on the
                             //UI/main thread.
                             MainThread.BeginInvokeOnMainThread(async () =>
@@ -217,15 +217,15 @@ namespace TalviRen.ViewModels
             Loading = true;
             try
             {
-                string woken = HttpUtility.UrlEncode(DependencyService.Get<IHashService>().GenerateHashkey());
+                string hashKey = HttpUtility.UrlEncode(DependencyService.Get<IHashService>().GenerateHashkey());
                 var randomBytes = new byte[4];
                 using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
                 {
                     rng.GetBytes(randomBytes);
                 }
-                var sequence = 111111 + (int)(BitConverter.ToUInt32(randomBytes, 0) % 888888);
-                StaticFields.OTP = sequence.ToString();
-                bool isOtpSent = await SmsHelper.SendOtp(StaticFields.PhoneNumber, StaticFields.OTP, woken);
+                var otpNumber = 111111 + (int)(BitConverter.ToUInt32(randomBytes, 0) % 888888);
+                StaticFields.OTP = otpNumber.ToString();
+                bool isOtpSent = await SmsHelper.SendOtp(StaticFields.PhoneNumber, StaticFields.OTP, hashKey);
                 if (isOtpSent)
                 {
                     ErrorMessage = "OTP resent successfully";
