@@ -154,8 +154,8 @@ namespace TalviRen
                     catch (Exception)
                     {
                         StaticFields.noModalPopupAvailable = true;
-                        var c = MainPage;
-                        if (c.Navigation.NavigationStack.Count > 1 || c.Navigation.ModalStack.Count > 0)
+                        var mainPage = MainPage;
+                        if (mainPage.Navigation.NavigationStack.Count > 1 || mainPage.Navigation.ModalStack.Count > 0)
                         {
                             return true;
                         }

@@ -28,8 +28,8 @@ namespace TalviRen.APIPost
 
                     StreamReader sr = new StreamReader(stream);
 
-                    string strsettings = sr.ReadToEnd().Trim();
-                    return JsonConvert.DeserializeObject<List<DailyOfferModel>>(strsettings);
+                    string json = sr.ReadToEnd().Trim();
+                    return JsonConvert.DeserializeObject<List<DailyOfferModel>>(json);
                 }
             }
             catch
@@ -52,10 +52,10 @@ namespace TalviRen.APIPost
 
                     StreamReader sr = new StreamReader(stream);
 
-                    string strsettings = sr.ReadToEnd().Trim(); 
+                    string json = sr.ReadToEnd().Trim(); 
                     // A body of literal JSON null also yields null, so null does not always mean
                     // the request failed.
-                    return JsonConvert.DeserializeObject<PaymentModeSetting>(strsettings);
+                    return JsonConvert.DeserializeObject<PaymentModeSetting>(json);
                 }
             }
             catch
@@ -77,8 +77,8 @@ namespace TalviRen.APIPost
 
                     StreamReader sr = new StreamReader(stream);
 
-                    string strsettings = sr.ReadToEnd().Trim();
-                    return JsonConvert.DeserializeObject<List<RushHour>>(strsettings);
+                    string json = sr.ReadToEnd().Trim();
+                    return JsonConvert.DeserializeObject<List<RushHour>>(json);
                 }
             }
             catch
@@ -101,8 +101,8 @@ namespace TalviRen.APIPost
 
                     StreamReader sr = new StreamReader(stream);
 
-                    string strsettings = sr.ReadToEnd().Trim();
-                    return JsonConvert.DeserializeObject<OrderFeedback>(strsettings);
+                    string json = sr.ReadToEnd().Trim();
+                    return JsonConvert.DeserializeObject<OrderFeedback>(json);
                 }
             }
             catch (Exception e)
@@ -122,8 +122,8 @@ namespace TalviRen.APIPost
             {
                 try
                 {
-                    var loginURI = new Uri("https://api.orderhub.example/api/OrderFeedbacks");
-                    WebRequest myWebRequest = WebRequest.Create(loginURI);
+                    var feedbackUri = new Uri("https://api.orderhub.example/api/OrderFeedbacks");
+                    WebRequest myWebRequest = WebRequest.Create(feedbackUri);
                     HttpWebRequest myHttpWebRequest = (HttpWebRequest)myWebRequest;
                     string data = JsonConvert.SerializeObject(feedback);
                     myHttpWebRequest.Method = "POST";

@@ -23,7 +23,7 @@ namespace TalviRen.APIPost
                     Stream stream = response.GetResponseStream(); 
                     StreamReader sr = new StreamReader(stream);
 
-                    string strsettings = sr.ReadToEnd().Trim();
+                    string json = sr.ReadToEnd().Trim();
                     // Dates read from the response are converted to the device's local time zone
                     // before callers see them.
                     var settings = new JsonSerializerSettings
@@ -31,7 +31,7 @@ namespace TalviRen.APIPost
                         DateFormatHandling = DateFormatHandling.MicrosoftDateFormat,
                         DateTimeZoneHandling = DateTimeZoneHandling.Local
                     };
-                    return JsonConvert.DeserializeObject<List<DisabledItem>>(strsettings, settings);
+                    return JsonConvert.DeserializeObject<List<DisabledItem>>(json, settings);
                 }
             }
             catch 

@@ -33,20 +33,20 @@ namespace TalviRen.APIPost
                     setting.DateTimeZoneHandling = DateTimeZoneHandling.Local;
 
            
-                    // If the body is the JSON literal null, s is null and the comparison below
+                    // If the body is the JSON literal null, storeInfo is null and the comparison below
                     // throws, so the method returns null.
-                    var s= JsonConvert.DeserializeObject<StoreInfo>(json, setting);
+                    var storeInfo = JsonConvert.DeserializeObject<StoreInfo>(json, setting);
 
                     // A menu refresh is flagged only when a store was already loaded, this is not
                     // the first load after opening, and the menu rate set has changed. The flag is
                     // only ever set here, never cleared.
                     if (StaticFields.CurrentStoreInfo != null 
                         && !StaticFields.AppOpenedJustNow
-                        && StaticFields.CurrentStoreInfo.MenuRatesId !=s.MenuRatesId)
+                        && StaticFields.CurrentStoreInfo.MenuRatesId !=storeInfo.MenuRatesId)
                     {
                         StaticFields.updateMenuOnStoreChange = true;
                     }
-                        return s;
+                        return storeInfo;
 
                 }
             }
@@ -114,9 +114,7 @@ namespace TalviRen.APIPost
                     setting.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
                     setting.DateTimeZoneHandling = DateTimeZoneHandling.Local;
 
-                    var storesInfo = JsonConvert.DeserializeObject<List<DeliveryFee>>(json, setting);
-
-                    return storesInfo;
+                    return JsonConvert.DeserializeObject<List<DeliveryFee>>(json, setting);
 
                 }
             }

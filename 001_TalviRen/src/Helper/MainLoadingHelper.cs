@@ -30,7 +30,7 @@ namespace TalviRen.Helper
         /// both the cache and the network.
         /// </summary>
         string menu = "";
-        string MenuUpdatedOn = "";
+        string savedMenuUpdateDate = "";
         StoreInfoHelper storeInfoHelper = new StoreInfoHelper();
         /// <summary>
         /// With updateOnlyMenu true, UpdateStoreInfo is skipped, so there is no customer restore
@@ -38,7 +38,7 @@ namespace TalviRen.Helper
         /// </summary>
         public async Task UpdateAllMenu(bool updateOnlyMenu = false)
         {
-            MenuUpdatedOn = Preferences.Get("MenuUpdateDate", "");
+            savedMenuUpdateDate = Preferences.Get("MenuUpdateDate", "");
             menuCatHelper = new MenuCatHelper();
 
             int storeID = Preferences.Get("SelectedStoreId", 0);
@@ -83,7 +83,7 @@ namespace TalviRen.Helper
                             // Refetches when nothing is cached or when the saved date string
                             // differs from the store's, such as a date saved before a later menu
                             // edit.
-                            if (string.IsNullOrEmpty(menu) || MenuUpdatedOn != StaticFields.CurrentStoreInfo.MenuUpdatedOn.ToString())
+                            if (string.IsNullOrEmpty(menu) || savedMenuUpdateDate != StaticFields.CurrentStoreInfo.MenuUpdatedOn.ToString())
                             {
                                 menu = await menuCatHelper.GetMenu(StaticFields.CurrentStoreInfo.MenuRatesId);
                                 Preferences.Set("MainMenu", menu);
@@ -215,31 +215,31 @@ namespace TalviRen.Helper
             if (MenuCatHelper.MenuCategories != null)
             {
                 StaticFields.menuModel = new List<MenuModel>();
-                foreach (MenuCategory item in MenuCatHelper.MenuCategories.OrderBy(x => x.DisplayOrder))
+                foreach (MenuCategory category in MenuCatHelper.MenuCategories.OrderBy(x => x.DisplayOrder))
                 {
-                    if (item.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)).Count() > 0)
+                    if (category.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)).Count() > 0)
                     {
                         // The count covers only enabled items, so 4 items with 1 disabled gives
                         // "Starters (3)". The Vegetarian flags still look at every item.
                         MenuModel catModel = new MenuModel
                         {
-                            Name = item.Name,
+                            Name = category.Name,
                             IsACategory = true,
                             IsAItem = false,
-                            MenuCategoryID = item.ID,
-                            CatText = item.Name + " (" + item.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)).Count().ToString() + ")",
+                            MenuCategoryID = category.ID,
+                            CatText = category.Name + " (" + category.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)).Count().ToString() + ")",
                             ItemExpanded = false,
-                            Vegetarian = item.MenuItems.Any(x => x.Vegetarian),
-                            NonVegiterian = item.MenuItems.Any(x => !x.Vegetarian),
-                            ImagePath = item.ImagePath
+                            Vegetarian = category.MenuItems.Any(x => x.Vegetarian),
+                            NonVegiterian = category.MenuItems.Any(x => !x.Vegetarian),
+                            ImagePath = category.ImagePath
                         };
                         StaticFields.menuModel.Add(catModel);
 
-                        foreach (var m in item.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)))
+                        foreach (var m in category.MenuItems.Where(x => !StaticFields.DisabledMenuItemIds.Contains(x.Id)))
                         {
                             StaticFields.menuModel.Add(new MenuModel
                             {
-                                MenuCategoryID = item.ID,
+                                MenuCategoryID = category.ID,
                                 DisplayOrder = m.DisplayOrder,
                                 Name = m.Name,
                                 Description = m.Description,
