@@ -104,7 +104,8 @@ namespace TalviRen.Tests
         {
             var order = 2;
             var text = new PhoneRun().LogIn("9876543210").Send("tap tabLabelInfo", "tap Order history", "row listOrders 0", "tap Rate this order",
-                "tap Submit", "tap start5", "tap Submit", "row listOrders 0", "tap Order again", "tap frameCheckOut").Quit();
+                "tap Submit", "tap start5", "tap Submit", "row listOrders 0", "tap Order again", "tap frameCheckOut",
+                "tap Pickup", "tap Proceed to pay", "tap COD", "tap Place my order", "tap Order again").Quit();
             Assert.Contains(" 0. Order #" + order, After(text, "tap Order history"));
             Assert.Contains("Rate this order", After(text, "tap Order history"));
             Assert.Contains("ACTIONS Order #" + order + ": [Order again] [Rate this order] [Cancel]", After(text, "row listOrders 0"));
@@ -113,6 +114,7 @@ namespace TalviRen.Tests
             Assert.Contains("\"RatingStart\":5", Api(HttpMethod.Get, "https://api.orderhub.example/api/OrderFeedbacks?orderId=" + order));
             Assert.Contains("[2]\n* ₹428.00", After(text, "tap Order again"));
             Assert.Contains("1 x | Margherita Pizza | ₹299.00", After(text, "tap frameCheckOut"));
+            Assert.Contains("== Basket ==\nSaffron Street Phase 7\nlist listBasket:\n 0. 1 x | Margherita Pizza | ₹299.00", After(text, "tap Order again", 2));
         }
     }
 }

@@ -167,6 +167,7 @@ namespace TalviRen.OrderPages
                 //// Send user to Order Detail
                 order.ID = OrderId;
                 await Navigation.PushAsync(new OrderDetailPage(order, true));
+                Navigation.RemovePage(this);
                 // Reset Current Order
                 StaticFields.CurrentOrder = null;
                 StaticFields.CurrentDiscount = null;
@@ -236,6 +237,7 @@ namespace TalviRen.OrderPages
                     StaticFields.CurrentOrder.ID =  OrderId;
                     StaticFields.CurrentOrder.PaymentType = "Card";
                     await Navigation.PushAsync(new OrderDetailPage(StaticFields.CurrentOrder, true));
+                    Navigation.RemovePage(this);
 
                     // Reset Current Order
                     StaticFields.CurrentOrder = null;
